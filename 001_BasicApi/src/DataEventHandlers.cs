@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Handler without payload. The data variant below receives a CEvent.
+/// </summary>
+public delegate void EventHandlerFunction();
+public delegate void DataEventHandlerFunction(CEvent e);
