@@ -61,9 +61,8 @@ public class DebugManager : MonoBehaviour {
 		Debug.Log ("DebugManager::DebugCode() - Started");
 		DateTime currentTime = DateTime.Now;
 		DebugCode();
-		// TimeSpan.Milliseconds is only the millisecond component, so a run of 1.2 s reports 200
-		// ms.
-		Debug.Log ("DebugManager::DebugCode() - Ended in " + (DateTime.Now - currentTime).Milliseconds + " ms");
+		// TotalMilliseconds is the whole duration, so a run of 1.2 s reports 1200 ms.
+		Debug.Log ("DebugManager::DebugCode() - Ended in " + (DateTime.Now - currentTime).TotalMilliseconds + " ms");
 	}
 
 	private void DebugCode() {
@@ -183,9 +182,8 @@ public class DebugManager : MonoBehaviour {
     }
 	
 	public void OnLevelWasLoaded(int level) {
-		// TimeSpan.Seconds is only the seconds component (0-59), so a gap of 90 s adds 30 and
-		// minutes are lost.
-		TotalTimeInSeconds += (DateTime.Now - m_oldTime).Seconds;
+		// TotalSeconds is the whole gap, so a gap of 90 s adds 90 (the fraction is dropped).
+		TotalTimeInSeconds += (int)(DateTime.Now - m_oldTime).TotalSeconds;
 		m_oldTime = DateTime.Now;
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class IntroMenu : BaseScreen {
     public SpinningLoad Spinner;
-    private int m_nActionCounter = 0;
+    private int m_nActionCounter = 1;
 	
 	public override void Awake () {
         m_strName = "Intro";
@@ -26,9 +26,9 @@ public class IntroMenu : BaseScreen {
 
         if (Util.HasConnection())
         {        
-            // Each counter increment happens before its Init call, so a callback that fires at
-            // once cannot bring the count to zero early. Every action must call OnActionComplete
-            // exactly once.
+            // The counter starts at 1 and is released only after every action has started, so a
+            // callback that fires at once cannot bring the count to zero early. Every action must
+            // call OnActionComplete exactly once.
             m_nActionCounter++;
             FacebookManager.GetInstance().Init(new Util.GenericCallback(OnActionComplete));
         }
@@ -43,6 +43,7 @@ public class IntroMenu : BaseScreen {
 
         m_nActionCounter++;
         UserManager.RetrieveCoins(this, OnActionComplete);
+        OnActionComplete();
 
         if (PlayerPrefs.GetInt("PREMIUM", 0) == 1)
         {

@@ -110,9 +110,9 @@ public class MenuStyle {
                 x = ((mode == BaseMenu.BaseButton.ButtonMode.SmallButtonRight ? m_baseRect.width * 0.5f : 0.0f)) + m_baseRect.position.x;
                 // Single buttons are twice as tall and start one base height higher, so they span
                 // two rows.
-                y = (mode == BaseMenu.BaseButton.ButtonMode.Single ? -m_baseRect.height : 0);
+                y = (mode == BaseMenu.BaseButton.ButtonMode.BigButton ? -m_baseRect.height : 0);
                 width = (mode == BaseMenu.BaseButton.ButtonMode.SmallButtonLeft || mode == BaseMenu.BaseButton.ButtonMode.SmallButtonRight ? 0.5f : 1.0f) * m_baseRect.width;
-                height = (mode == BaseMenu.BaseButton.ButtonMode.Single ? 2 : 1) * m_baseRect.height;
+                height = (mode == BaseMenu.BaseButton.ButtonMode.BigButton ? 2 : 1) * m_baseRect.height;
                 // Rows are 11% of the height apart and start at 30%; value moves buttons
                 // vertically here.
                 y += m_baseRect.position.y + m_nHeight * (ButtonOffsetVertical * index - value + 0.30f);

@@ -252,7 +252,7 @@ public class MultiplayerLogic : MonoBehaviour, RealTimeMultiplayerListener {
             m_logic.SwipeCircle(msg.Value, true);
 
             // Check for powerups
-            if(msg.PowerupType != PowerupManager.PowerupType.NONE) {
+            if(msg.PowerupType != PowerupManager.PowerupType.None) {
                 PowerupManager.GetInstance().InitPowerup(msg.PowerupType);
             }
             SendPing();

@@ -78,7 +78,7 @@ public class ScreenManager : MonoBehaviour {
 		
 		s_bBackgroundLoaded = false;
 		
-		m_currentScreen.AnimateIn();
+		m_currentScreen.AnimateIn(null);
 	}
 	public void UnregisterScreen( BaseScreen screen )
 	{		

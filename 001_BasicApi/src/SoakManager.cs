@@ -55,6 +55,7 @@ public class SoakManager : MonoBehaviour
 
 		m_bLoaded = true;
 		m_textArea = new Rect (0, Screen.height - 40, Screen.width, 20);
+		if (ConstantManager.Soak) Run ();
 	}
 
 	public void Run()

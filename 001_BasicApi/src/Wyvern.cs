@@ -105,6 +105,7 @@ public class Wyvern : MonoBehaviour
             TextAsset t = (TextAsset)Resources.Load(LocalPath, typeof(TextAsset));
             m_xmlDoc.LoadXml(t.text);
             ParseXml();            
+            m_cbInit();
         }
     }
 

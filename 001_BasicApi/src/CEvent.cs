@@ -1,0 +1,5 @@
+/// <summary>
+/// The event passed to a DataEventHandlerFunction. It carries nothing yet.
+/// </summary>
+public class CEvent {
+}
