@@ -45,7 +45,8 @@ public class PopupManager : MonoBehaviour {
 	private const string NO_LOCALIZATION = "$";
 	// Image codes such as "DIE" load Resources "popup/DIE".
 	private const string IMAGE_PATH = "popup/";
-	private const string COIN_IMAGE = "popup/coin";
+	// Not "popup/coin": asset names ignore case, so it would be the same file as "popup/COIN".
+	private const string COIN_IMAGE = "popup/coin_icon";
 	
 	private bool m_bShowing;
 	private string m_strTitle;

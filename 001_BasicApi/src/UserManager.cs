@@ -41,6 +41,9 @@ public static class UserManager {
 	/// </summary>
 	public static void Buy(int price) {
 		PlayerPrefs.SetInt(COINS_KEY, GetCoins() - price);
+		// RetrieveCoins keeps the larger of the server's and the local balance, so spending is
+		// published too.
+		PublishCoins(ScreenManager.GetInstance());
 	}
 
 	/// <summary>

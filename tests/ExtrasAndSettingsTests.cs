@@ -1,0 +1,91 @@
+using UnityEngine;
+using Xunit;
+
+public class ExtrasAndSettingsTests
+{
+	static void OpenExtras()
+	{
+		Play.InScene("MainScreen");
+		Play.Tap("Extras");
+		Play.InScene("PurchaseScreen");
+	}
+
+	static string Shown(string name)
+	{
+		return GameObject.Find(name).GetComponent<GUIText>().text;
+	}
+
+	[Fact]
+	public void FunnyTextsUnlockForTheirPriceAndSwipingChangesTheTauntAndItsCount()
+	{
+		string dir = Play.NewGame(("PLAYED_TUTORIAL", 1), ("COINS", ConstantManager.ALLTEXTS_PRICE + 7));
+		OpenExtras();
+		Play.Tap("Unlock funny texts");
+		Play.Frames(2);
+		Play.Tap(ConstantManager.ALLTEXTS_PRICE.ToString());
+		Play.InScene("AllTexts");
+		Assert.Equal(7, UserManager.GetCoins());
+
+		string taunt = Shown("TauntText"), count = Shown("CountText");
+		Assert.Matches("^[1-5] / 5$", count);
+		Host.Swipe(240, 400, -150, 0);
+		Play.Frames(5);
+		Assert.NotEqual(taunt, Shown("TauntText"));
+		Assert.Equal(int.Parse(count.Split(' ')[0]) % 5 + 1 + " / 5", Shown("CountText"));
+		Host.Swipe(240, 400, 150, 0);
+		Play.Frames(5);
+		Assert.Equal(taunt, Shown("TauntText"));
+		Assert.Equal(count, Shown("CountText"));
+
+		Play.Restart(dir);
+		OpenExtras();
+		Play.Tap("Funny texts");
+		Play.InScene("AllTexts");
+		Assert.Equal(7, UserManager.GetCoins());
+	}
+
+	[Fact]
+	public void FunnyTextsStayLockedAndUnchargedWithoutEnoughCoins()
+	{
+		Play.NewGame(("PLAYED_TUTORIAL", 1), ("COINS", ConstantManager.ALLTEXTS_PRICE - 1));
+		OpenExtras();
+		Play.Tap("Unlock funny texts");
+		Play.Frames(2);
+		Play.Tap(ConstantManager.ALLTEXTS_PRICE.ToString());
+		Play.Frames(2);
+		Assert.NotNull(Play.Find("Label", "Not enough coins"));
+		Play.Tap("No");
+		Play.Frames(30);
+		Assert.Equal("PurchaseScreen", Host.Scene);
+		Assert.Equal(ConstantManager.ALLTEXTS_PRICE - 1, UserManager.GetCoins());
+		Assert.Equal(0, PlayerPrefs.GetInt("FUNNY_TEXTS", 0));
+	}
+
+	[Fact]
+	public void MuteAndColourBlindToggleAndPersistAndTheTutorialButtonOpensTheTutorial()
+	{
+		string dir = Play.NewGame(("PLAYED_TUTORIAL", 1));
+		for (int run = 0; run < 2; run++)
+		{
+			Play.InScene("MainScreen");
+			Host.GuiCall settings = Host.Drawn.Find(c => c.Kind == "Button" && c.Rect.x < 20 && c.Rect.y > 700);
+			Host.Tap(settings.Rect.x + settings.Rect.width / 2, settings.Rect.y + settings.Rect.height / 2);
+			Play.InScene("SettingsScreen");
+			if (run == 1) break;
+			Play.Tap("Sound: on");
+			Play.Tap("Colour-blind mode: off");
+			Play.Frames(2);
+			Assert.NotNull(Play.Find("Button", "Sound: off"));
+			Assert.NotNull(Play.Find("Button", "Colour-blind mode: on"));
+			Assert.True(SoundManager.GetInstance().IsMuted());
+			Assert.True(UserManager.ColorblindMode);
+			Play.Restart(dir);
+		}
+		Assert.NotNull(Play.Find("Button", "Sound: off"));
+		Assert.NotNull(Play.Find("Button", "Colour-blind mode: on"));
+		Assert.True(SoundManager.GetInstance().IsMuted());
+		Assert.True(UserManager.ColorblindMode);
+		Play.Tap("Tutorial");
+		Play.InScene("TutorialScreen");
+	}
+}
