@@ -53,6 +53,7 @@ public class ChallengeTests
 		Assert.NotNull(Play.Find("Label", "Challenge complete!"));
 		Assert.NotNull(Play.Find("Label", "200"));
 		Assert.Equal(1, PlayerPrefs.GetInt("CHALLENGE_COMPLETED_first_steps", 0));
+		Assert.Equal(5000, UserManager.GetCoins());
 		Play.Tap("OK");
 		Play.InScene("EndGameScreen");
 		Play.Until(() => UserManager.GetCoins() == 5200 && Program.Show().Contains("text \"Challenge complete!\""));

@@ -61,30 +61,34 @@ public class ExtrasAndSettingsTests
 		Assert.Equal(0, PlayerPrefs.GetInt("FUNNY_TEXTS", 0));
 	}
 
+	// The settings button is the toolbar's bottom-left one.
+	static void OpenSettings()
+	{
+		Play.InScene("MainScreen");
+		Host.GuiCall settings = Host.Drawn.Find(c => c.Kind == "Button" && c.Rect.x < 20 && c.Rect.y > 700);
+		Host.Tap(settings.Rect.x + settings.Rect.width / 2, settings.Rect.y + settings.Rect.height / 2);
+		Play.InScene("SettingsScreen");
+	}
+
 	[Fact]
 	public void MuteAndColourBlindToggleAndPersistAndTheTutorialButtonOpensTheTutorial()
 	{
 		string dir = Play.NewGame(("PLAYED_TUTORIAL", 1));
-		for (int run = 0; run < 2; run++)
-		{
-			Play.InScene("MainScreen");
-			Host.GuiCall settings = Host.Drawn.Find(c => c.Kind == "Button" && c.Rect.x < 20 && c.Rect.y > 700);
-			Host.Tap(settings.Rect.x + settings.Rect.width / 2, settings.Rect.y + settings.Rect.height / 2);
-			Play.InScene("SettingsScreen");
-			if (run == 1) break;
-			Play.Tap("Sound: on");
-			Play.Tap("Colour-blind mode: off");
-			Play.Frames(2);
-			Assert.NotNull(Play.Find("Button", "Sound: off"));
-			Assert.NotNull(Play.Find("Button", "Colour-blind mode: on"));
-			Assert.True(SoundManager.GetInstance().IsMuted());
-			Assert.True(UserManager.ColorblindMode);
-			Play.Restart(dir);
-		}
-		Assert.NotNull(Play.Find("Button", "Sound: off"));
-		Assert.NotNull(Play.Find("Button", "Colour-blind mode: on"));
+		OpenSettings();
+		Play.Tap("Sound: on");
+		Play.Tap("Colour-blind mode: off");
 		Assert.True(SoundManager.GetInstance().IsMuted());
 		Assert.True(UserManager.ColorblindMode);
+
+		Play.Restart(dir);
+		OpenSettings();
+		Assert.True(SoundManager.GetInstance().IsMuted());
+		Assert.True(UserManager.ColorblindMode);
+		Play.Tap("Sound: off");
+		Play.Frames(2);
+		Assert.NotNull(Play.Find("Button", "Sound: on"));
+		Assert.NotNull(Play.Find("Button", "Colour-blind mode: on"));
+		Assert.False(SoundManager.GetInstance().IsMuted());
 		Play.Tap("Tutorial");
 		Play.InScene("TutorialScreen");
 	}

@@ -16,18 +16,19 @@ public static class Swipes
 			MainLogic logic = Object.FindObjectOfType<MainLogic>();
 			if (logic == null || PopupManager.IsShowing()) return false;
 			CircleLogic main = logic.MainCircle.GetComponent<CircleLogic>();
-			float column = -Mathf.Sign(logic.MainCircle.transform.position.x) * 1.5f;
-			GameObject circle = Host.Objects().FirstOrDefault(g => g.activeInHierarchy && g != logic.MainCircle
-				&& g.GetComponent<CircleCollider2D>() != null && g.GetComponent<CircleLogic>() != null
-				&& Mathf.Abs(g.transform.position.x - column) < 0.05f && g.transform.position.y > -2.5f && g.transform.position.y < 4f
-				&& g.GetComponent<CircleLogic>().SameColor(main) == matching);
+			Vector3 at = logic.MainCircle.transform.position;
+			List<GameObject> circles = Host.Objects().Where(g => g.activeInHierarchy && g != logic.MainCircle && g.GetComponent<CircleLogic>() != null).ToList();
+			// While a colour change grows over the main circle, the main colour may change mid-swipe.
+			bool changing = circles.Any(g => Mathf.Abs(g.transform.position.x - at.x) < 0.05f && Mathf.Abs(g.transform.position.y - at.y) < 0.05f);
+			GameObject circle = changing ? null : circles.FirstOrDefault(g => Mathf.Abs(g.transform.position.x + Mathf.Sign(at.x) * 1.5f) < 0.05f
+				&& g.transform.position.y > -2.5f && g.transform.position.y < 4f && g.GetComponent<CircleLogic>().SameColor(main) == matching);
 			if (circle == null)
 			{
 				Host.Frame();
 				continue;
 			}
-			Vector2 at = Host.WorldToGui(circle.transform.position);
-			Host.Swipe(at.x, at.y, 0, 150);
+			Vector2 gui = Host.WorldToGui(circle.transform.position);
+			Host.Swipe(gui.x, gui.y, 0, 150);
 			return true;
 		}
 		return false;

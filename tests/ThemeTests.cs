@@ -46,7 +46,7 @@ public class ThemeTests
 		Host.SetOnline(online);
 		Swipes.TapCard(2);
 		Play.Frames(5);
-		Assert.True(Play.Find("Button", "Yes") == null);
+		Assert.Null(Play.Find("Button", "Yes"));
 		Play.Frames(60);
 		Assert.Equal(applied, ThemeManager.GetInstance().Id);
 		Assert.Equal(coinsAfter, UserManager.GetCoins());
