@@ -99,13 +99,16 @@ public static class Scenes
 		Make<C>(c => c.ItemTemplate = Prefab(Make<I>(setItem, "ItemTemplate")).gameObject);
 	}
 
-	// A circle: CircleLogic with a sprite, and a collider when it can be grabbed.
+	// A circle: CircleLogic with a sprite, and a collider when it can be grabbed. Its looks (arrow,
+	// half halo, magnet) start hidden.
 	static CircleLogic Circle(string name, bool collider, Transform parent)
 	{
 		SpriteRenderer sprite = Part<SpriteRenderer>(name, parent);
 		sprite.sprite = Sprite.Create(new Texture2D(128, 128), new Rect(0, 0, 128, 128), new Vector2(0.5f, 0.5f));
 		if (collider) sprite.gameObject.AddComponent<CircleCollider2D>().radius = 0.64f;   // fits the sprite, as Unity sizes it
-		return Add<CircleLogic>(sprite.gameObject, null);
+		CircleLogic circle = Add<CircleLogic>(sprite.gameObject, null);
+		foreach (GameObject look in new GameObject[] { circle.Arrow, circle.HalfHalo, circle.Magnet }) look.SetActive(false);
+		return circle;
 	}
 
 	// ---- generic helpers ----

@@ -1,4 +1,4 @@
-// Stands in for Google Play Games (older API: PlayGamesPlatform, RealTime, Participant,
+// Stands in for Google Play Games (older API: PlayGamesPlatform, RealTime, Participant, Invitation,
 // RealTimeMultiplayerListener without OnParticipantLeft). Sign-in is UnityEngine.Social.localUser.
 // A real-time room joins two game processes on this machine over UDP on 127.0.0.1: this side binds
 // GAME_ROOM_PORT (default 47001) and sends to GAME_PEER_PORT (default 47002).
@@ -9,6 +9,13 @@
 //                                              once with our own 'J'. On the peer's 'J': OnRoomConnected(true).
 //   'M' + payload bytes                        a message (SendMessageToAll): the peer's
 //                                              OnRealTimeMessageReceived(true, senderId, payload).
+//   'I' + UTF-8 "invitationId|participantId|displayName"
+//                                              an invitation. A room made by CreateWithInvitationScreen sends
+//                                              it with each 'J'. A room ignores it; outside a room, once a
+//                                              handler is registered (RegisterInvitationDelegate), this side
+//                                              listens on GAME_ROOM_PORT and hands each new invitation to the
+//                                              handler as accepted from the notification. AcceptInvitation
+//                                              then opens a room as above.
 // Anything else is ignored. Leaving sends nothing. Listener calls run on the frame thread (Host.Post).
 using System;
 using System.Collections.Generic;
@@ -37,6 +44,12 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 		public string AvatarURL { get; set; }
 	}
 
+	public class Invitation
+	{
+		public string InvitationId { get; internal set; }
+		public Participant Inviter { get; internal set; }
+	}
+
 	public interface IRealTimeMultiplayerClient
 	{
 		void CreateQuickGame(uint minOpp, uint maxOpp, uint variant, RealTimeMultiplayerListener l);
@@ -50,8 +63,14 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 	}
 }
 
+namespace GooglePlayGames.BasicApi
+{
+	public delegate void InvitationReceivedDelegate(Multiplayer.Invitation invitation, bool shouldAutoAccept);
+}
+
 namespace GooglePlayGames
 {
+	using GooglePlayGames.BasicApi;
 	using GooglePlayGames.BasicApi.Multiplayer;
 
 	public class PlayGamesPlatform
@@ -59,11 +78,13 @@ namespace GooglePlayGames
 		static PlayGamesPlatform s_instance = new PlayGamesPlatform();
 		public static PlayGamesPlatform Instance { get { return s_instance; } }
 
-		// Host.Reset closes the room without calling its (destroyed) listener.
-		static PlayGamesPlatform() { Host.OnReset += () => s_instance.m_realTime.Close(); }
+		// Host.Reset closes the room without calling its (destroyed) listener, and forgets the handler.
+		static PlayGamesPlatform() { Host.OnReset += () => s_instance.m_realTime.Reset(); }
 
 		UdpRoomClient m_realTime = new UdpRoomClient();
 		public IRealTimeMultiplayerClient RealTime { get { return m_realTime; } }
+
+		public void RegisterInvitationDelegate(InvitationReceivedDelegate deleg) { m_realTime.Register(deleg); }
 
 		public UnityEngine.SocialPlatforms.ILocalUser localUser { get { return Social.localUser; } }
 	}
@@ -76,44 +97,62 @@ namespace GooglePlayGames
 			public IPEndPoint Peer;
 			public RealTimeMultiplayerListener Listener;
 			public Participant Self, Other;   // Other: set on the frame thread when the peer's 'J' is handled
+			public string Invitation;         // CreateWithInvitationScreen: its id, sent with each 'J'
 			public volatile bool Answered;    // the peer's 'J' has arrived (receive thread)
 			public volatile bool Closed;
 		}
 
 		Room m_room;   // frame thread only
+		Room m_lobby;   // listens for invitations while no room is open; frame thread only
+		InvitationReceivedDelegate m_invitations;
+		string m_lastInvitation;   // the resends of an invitation already handed on are dropped
 
-		public void CreateQuickGame(uint minOpp, uint maxOpp, uint variant, RealTimeMultiplayerListener l) { Open(l); }
-		public void CreateWithInvitationScreen(uint minOpp, uint maxOpp, uint variant, RealTimeMultiplayerListener l) { Open(l); }
-		public void AcceptInvitation(string invitationId, RealTimeMultiplayerListener l) { Open(l); }
+		public void CreateQuickGame(uint minOpp, uint maxOpp, uint variant, RealTimeMultiplayerListener l) { Open(l, null); }
+		public void CreateWithInvitationScreen(uint minOpp, uint maxOpp, uint variant, RealTimeMultiplayerListener l) { Open(l, Guid.NewGuid().ToString("N")); }
+		public void AcceptInvitation(string invitationId, RealTimeMultiplayerListener l) { Open(l, null); }
 
-		void Open(RealTimeMultiplayerListener listener)
+		void Open(RealTimeMultiplayerListener listener, string invitation)
 		{
-			Close();
+			Close(ref m_room);
+			Close(ref m_lobby);
 			Room room = new Room();
 			room.Listener = listener;
+			room.Invitation = invitation;
 			room.Self = MakeSelf();
 			room.Peer = new IPEndPoint(IPAddress.Loopback, Port("GAME_PEER_PORT", 47002));
+			if (!Bind(room, "room", ReceiveLoop))
+			{
+				Host.Post(() => listener.OnRoomConnected(false));
+				return;
+			}
+			m_room = room;
+		}
+
+		// Binds GAME_ROOM_PORT for a room or the lobby and starts its receive thread; false, with the error printed, when
+		// the port is taken.
+		static bool Bind(Room room, string what, Action<Room> loop)
+		{
 			try
 			{
 				room.Socket = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port("GAME_ROOM_PORT", 47001)));
 			}
 			catch (SocketException e)
 			{
-				Host.Print("room: " + e.Message);
-				Host.Post(() => listener.OnRoomConnected(false));
-				return;
+				Host.Print(what + ": " + e.Message);
+				return false;
 			}
 			room.Socket.Client.ReceiveTimeout = 500;
-			m_room = room;
-			Thread t = new Thread(() => ReceiveLoop(room));
+			Thread t = new Thread(() => loop(room));
 			t.IsBackground = true;
 			t.Start();
+			return true;
 		}
 
 		// Background thread: sends 'J' until answered, hands what arrives to the frame thread.
 		void ReceiveLoop(Room room)
 		{
 			byte[] join = Encoding.UTF8.GetBytes("J" + room.Self.ParticipantId + "|" + room.Self.DisplayName);
+			byte[] invite = Encoding.UTF8.GetBytes("I" + room.Invitation + "|" + room.Self.ParticipantId + "|" + room.Self.DisplayName);
 			DateTime lastJoin = DateTime.MinValue;
 			while (!room.Closed)
 			{
@@ -122,6 +161,7 @@ namespace GooglePlayGames
 					if (!room.Answered && (DateTime.UtcNow - lastJoin).TotalSeconds >= 0.5)
 					{
 						room.Socket.Send(join, join.Length, room.Peer);
+						if (room.Invitation != null) room.Socket.Send(invite, invite.Length, room.Peer);
 						lastJoin = DateTime.UtcNow;
 					}
 					IPEndPoint from = null;
@@ -196,16 +236,63 @@ namespace GooglePlayGames
 		{
 			if (m_room == null) return;
 			RealTimeMultiplayerListener listener = m_room.Listener;
-			Close();
+			Close(ref m_room);
+			Listen();
 			listener.OnLeftRoom();
 		}
 
-		internal void Close()
+		static void Close(ref Room room)
 		{
-			if (m_room == null) return;
-			m_room.Closed = true;
-			m_room.Socket.Close();
-			m_room = null;
+			if (room == null) return;
+			room.Closed = true;
+			room.Socket.Close();
+			room = null;
+		}
+
+		internal void Reset()
+		{
+			Close(ref m_room);
+			Close(ref m_lobby);
+			m_invitations = null;
+			m_lastInvitation = null;
+		}
+
+		internal void Register(InvitationReceivedDelegate invitations)
+		{
+			m_invitations = invitations;
+			if (m_room == null) Listen();
+		}
+
+		void Listen()
+		{
+			if (m_lobby != null || m_invitations == null) return;
+			Room lobby = new Room();
+			if (Bind(lobby, "invitations", LobbyLoop)) m_lobby = lobby;
+		}
+
+		// Background thread: hands the invitations that arrive outside a room to the frame thread.
+		void LobbyLoop(Room lobby)
+		{
+			while (!lobby.Closed)
+			{
+				try
+				{
+					IPEndPoint from = null;
+					byte[] d = lobby.Socket.Receive(ref from);
+					if (d.Length == 0 || d[0] != 'I') continue;
+					string[] p = Encoding.UTF8.GetString(d, 1, d.Length - 1).Split(new char[] { '|' }, 3);
+					if (p.Length == 3) Host.Post(() => Invited(lobby, p[0], new Participant { ParticipantId = p[1], DisplayName = p[2], AvatarURL = "" }));
+				}
+				catch (SocketException) { }   // receive timeout, or the socket was closed
+				catch (ObjectDisposedException) { }
+			}
+		}
+
+		void Invited(Room lobby, string id, Participant inviter)
+		{
+			if (lobby != m_lobby || id == m_lastInvitation) return;
+			m_lastInvitation = id;
+			m_invitations(new Invitation { InvitationId = id, Inviter = inviter }, true);   // accepted from the notification
 		}
 
 		static Participant MakeSelf()

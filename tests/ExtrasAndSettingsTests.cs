@@ -91,5 +91,8 @@ public class ExtrasAndSettingsTests
 		Assert.False(SoundManager.GetInstance().IsMuted());
 		Play.Tap("Tutorial");
 		Play.InScene("TutorialScreen");
+		// In a game, colour-blind mode shows the arrow on the circles of the main colour.
+		Play.Until(() => GameplayTests.Falling(true) != null);
+		Assert.True(GameplayTests.Falling(true).Arrow.activeInHierarchy);
 	}
 }

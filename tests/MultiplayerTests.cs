@@ -101,6 +101,23 @@ public class MultiplayerTests
 		}
 	}
 
+	// The inviting device's invitation reaches the game on its main menu, as accepted from the notification.
+	[Fact]
+	public void AnInvitationOnTheMainMenuOpensAFriendMatchThatJoinsTheRoom()
+	{
+		using (Peer peer = new Peer())
+		{
+			SignIn();
+			Host.Key(KeyCode.Escape);
+			Play.InScene("MainScreen");
+			peer.Invite();
+			Play.Until(() => Host.Scene == "Multiplayer");
+			Assert.Equal(MultiplayerManager.MultiplayerMode.PlayFriend, MultiplayerLogic.Mode);
+			peer.Join();
+			Play.Until(() => peer.Got(MultiplayerMessage.MessageType.Decide) != null);
+		}
+	}
+
 	[Fact]
 	public void APlayerWhoSignedInIsSignedInAgainAtTheNextStart()
 	{
@@ -179,6 +196,8 @@ public class MultiplayerTests
 		}
 
 		public void Send(MultiplayerMessage msg) { Datagram('M', msg.ToByteArray()); }
+
+		public void Invite() { Datagram('I', Encoding.UTF8.GetBytes("invitation_1|peer_1|Petra")); }
 
 		public void Swipes(int count, int value)
 		{

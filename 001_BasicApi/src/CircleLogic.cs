@@ -4,7 +4,7 @@ using UnityEngine;
 /// Component of the circle prefab: the main circle, the lives, the colour-change circle and the
 /// falling circles. It keeps the colour index and the circle's looks, shows the colour on its
 /// SpriteRenderer and animates the growth pulses.
-/// The prefab has no separate art for the arrow, halo and magnet looks, so those are kept as state;
+/// The arrow, half halo and magnet looks are child objects shown or hidden by their setters;
 /// a split half is drawn half transparent and a wildcard spins through the colours.
 /// </summary>
 public class CircleLogic : MonoBehaviour {
@@ -18,12 +18,13 @@ public class CircleLogic : MonoBehaviour {
 	// Preset colour index, shared with the opponent to match its swipes.
 	public int Index;
 	
+	// The looks: the colour-blind arrow, the half halo of stacked lives, the magnet.
+	public GameObject Arrow;
+	public GameObject HalfHalo;
+	public GameObject Magnet;
+	
 	private int m_nColorIndex;
 	
-	private bool m_bArrow;
-	private bool m_bFlipped;
-	private bool m_bHalfHalo;
-	private bool m_bMagnet;
 	private bool m_bWildcard;
 	private int m_nWildcardTimer;
 	private bool m_bBroken;
@@ -86,10 +87,10 @@ public class CircleLogic : MonoBehaviour {
 	public void Init()
 	{
 		Marked = false;
-		m_bArrow = false;
-		m_bFlipped = false;
-		m_bHalfHalo = false;
-		m_bMagnet = false;
+		SetArrow(false);
+		SetFlipped(false);
+		SetHalfHalo(false);
+		SetMagnet(false);
 		m_bWildcard = false;
 		m_bBroken = false;
 		m_bRight = true;
@@ -113,16 +114,17 @@ public class CircleLogic : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The arrow marks circles of the main colour; it points the other way when flipped.
+	/// The arrow marks circles of the main colour for colour-blind players; it points the other way
+	/// when flipped.
 	/// </summary>
 	public void SetArrow( bool show )
 	{
-		m_bArrow = show;
+		Arrow.SetActive(show && UserManager.ColorblindMode);
 	}
 	
 	public void SetFlipped( bool flipped )
 	{
-		m_bFlipped = flipped;
+		Arrow.transform.localScale = new Vector3(flipped ? -1 : 1, 1, 1);
 	}
 	
 	public bool IsBroken()
@@ -150,12 +152,12 @@ public class CircleLogic : MonoBehaviour {
 	/// </summary>
 	public void SetHalfHalo( bool on )
 	{
-		m_bHalfHalo = on;
+		HalfHalo.SetActive(on);
 	}
 	
 	public void SetMagnet( bool on )
 	{
-		m_bMagnet = on;
+		Magnet.SetActive(on);
 	}
 	
 	public void SetWildcard( bool on )

@@ -6,7 +6,8 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi.Multiplayer;
 
 /// <summary>
-/// Persistent singleton for the Google Play Games sign-in and the opponent's avatar.
+/// Persistent singleton for the Google Play Games sign-in, the friend-match invitations and the
+/// opponent's avatar.
 /// </summary>
 public class GoogleManager : MonoBehaviour {
 
@@ -48,8 +49,22 @@ public class GoogleManager : MonoBehaviour {
 			m_bLoggingIn = false;
 			if (success) {
 				AchievementManager.GetInstance().Track("G+_CONNECT", 1, AchievementManager.TargetType.Overwrite);
+				PlayGamesPlatform.Instance.RegisterInvitationDelegate(OnInvitationReceived);
 			}
 		});
+	}
+
+	/// <summary>
+	/// An invitation the player accepted from the notification starts a friend match, which joins the
+	/// inviter's room. Others are left alone: the game has no screen for them. So is one that comes
+	/// while a match is already under way (e.g. both players pressed "Play a friend").
+	/// </summary>
+	private void OnInvitationReceived(Invitation invitation, bool shouldAutoAccept) {
+		if (!shouldAutoAccept || Application.loadedLevelName == "Multiplayer") return;
+		DebugManager.Print("GoogleManager::OnInvitationReceived() " + invitation.Inviter.DisplayName);
+		MultiplayerLogic.InvitationId = invitation.InvitationId;
+		MultiplayerLogic.Mode = MultiplayerManager.MultiplayerMode.PlayFriend;
+		ScreenManager.GetInstance().Go("Multiplayer");
 	}
 
 	/// <summary>

@@ -353,9 +353,7 @@ public class TutorialScript : MonoBehaviour
 			// Second correct swipe, show highscore text, and freeze
 			ScreenManager.UpperMargin = 1.0f;
 			m_bShowColorblindButton = false;
-			// Uses the logic argument, not m_logic. That argument is null when the call comes from
-			// Advance.
-			logic.ShowScore(true);
+			m_logic.ShowScore(true);
 			DelaySwipe();
 
 			// Show purchase overlay
