@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using T = AchievementManager.TargetType;
@@ -32,6 +33,25 @@ public class AchievementTests
 		Play.Tap("Incomplete");
 		Play.InScene("AchievementCarousel");
 		Assert.Equal(all.Skip(1), Titles());
+	}
+
+	// A press on an empty carousel (the completed-only filter with nothing completed, as the soak's
+	// press does) does nothing; a card title splits at its middle space, a double space included.
+	[Fact]
+	public void AnEmptyCarouselIgnoresAPressAndTitlesSplitAtTheMiddleSpace()
+	{
+		Play.NewGame(("PLAYED_TUTORIAL", 1));
+		Play.InScene("MainScreen");
+		Play.Tap("Achievements");
+		Play.InScene("AchievementCarousel");
+		MethodInfo split = typeof(CarouselItem).GetMethod("SplitLine", BindingFlags.NonPublic | BindingFlags.Instance);
+		Assert.Equal("Swipe\nPro", split.Invoke(Swipes.Cards<CarouselItem>()[0], new object[] { "Swipe  Pro", 10 }));
+		Play.Tap("Completed");
+		Play.InScene("AchievementCarousel");
+		Assert.Empty(Titles());
+		ScreenManager.GetInstance().GetScreen().HandlePress(0);
+		Play.Frames(2);
+		Assert.NotNull(Play.Find("Label", "TXT_ACHIEVEMENTS_NONE".L()));
 	}
 
 	// Increment adds, Overwrite sets, IfLarger keeps the larger; a tier pays once, even when the value

@@ -40,6 +40,11 @@ public class ChallengeTests
 		Assert.Contains("text \"Challenge failed\"", Program.Show());
 		Assert.Equal(4500, UserManager.GetCoins());
 		Assert.Equal(0, PlayerPrefs.GetInt("CHALLENGE_COMPLETED_against_the_clock", 0));
+		if (PopupManager.IsShowing()) Play.Tap("No");   // a promotion
+		Play.Frames(1);
+		Play.Tap("Share");   // a shared loss still shows as lost
+		Play.Frames(60);
+		Assert.Contains("text \"Challenge failed\"", Program.Show());
 	}
 
 	[Fact]

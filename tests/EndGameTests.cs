@@ -15,6 +15,7 @@ public class EndGameTests
 		Assert.True(score >= 3);
 		Play.Until(() => Program.Show().Contains("text \"Score" + score + "\""));
 		Assert.Equal(coins + score, UserManager.GetCoins());
+		Assert.Equal(score, PlayerPrefs.GetInt("TOTAL_SCORE", 0));   // the first game's score is the running average
 
 		string[] taunts = XDocument.Parse(((TextAsset)Resources.Load("taunts")).text).Root.Elements()
 			.Where(e => e.Attribute("type") == null).Select(e => e.Value.Replace("|", "\n")).ToArray();

@@ -19,6 +19,16 @@ public class SocialTests
 		Play.Frames(2);
 		Assert.Equal(600, UserManager.GetCoins());
 		Assert.False(PopupManager.IsShowing());
+
+		// An Info push with only a right image shows it alone, not beside an earlier push's left image.
+		Program.Run("push {\"type\":\"Info\",\"title\":\"Two\",\"imgleft\":\"LIK\",\"imgright\":\"RAT\"}");
+		Play.Frames(2);
+		Assert.NotNull(Play.Find("Texture", "LIK"));
+		Play.Tap("Go there");
+		Program.Run("push {\"type\":\"Info\",\"title\":\"One\",\"imgright\":\"SHAR\"}");
+		Play.Frames(2);
+		Assert.NotNull(Play.Find("Texture", "SHAR"));
+		Assert.Null(Play.Find("Texture", "LIK"));
 	}
 
 	// A push that comes on another screen waits for the main menu; an Info push leads to its

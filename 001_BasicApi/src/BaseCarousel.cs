@@ -46,7 +46,7 @@ public class BaseCarousel : BaseScreen
 		// Counts frames down. Swipes are ignored for 15 frames after each accepted swipe.
 		m_nInputTimer--;
 		
-		// With no items this clamps to -1, and HandlePress would then index out of range.
+		// With no items this clamps to -1, so HandlePress checks for items first.
 		m_nIndex = Mathf.Clamp(m_nIndex, 0, m_arrItems.Count - 1);
 		int counter = 0;
 		
@@ -74,7 +74,7 @@ public class BaseCarousel : BaseScreen
 	public override void HandlePress(int index)
 	{
 		// Activates the centred card. The press index is ignored.
-		m_arrItems[m_nIndex].GetComponent<CarouselItem>().Select();
+		if (m_arrItems.Count > 0) m_arrItems[m_nIndex].GetComponent<CarouselItem>().Select();
 	}
 
 	public override void HandleSwipe(ScreenManager.SwipeDirection dir)

@@ -85,10 +85,13 @@ public class BaseScreen : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unregistration assumes the ScreenManager instance is still there at destroy time.
+    /// Like registration, unregistration happens only when a ScreenManager exists.
     /// </summary>
     public virtual void OnDestroy() {
-        ScreenManager.GetInstance().UnregisterScreen(this);
+        ScreenManager screenManager = ScreenManager.GetInstance();
+        if (screenManager != null) {
+            screenManager.UnregisterScreen(this);
+        }
     }
 
     public bool IsSkippable() {

@@ -58,6 +58,8 @@ public class CarouselItem : MonoBehaviour
 		
 		if (!Selected)
 		{
+			// A card scrolled away mid-shine drops its shine.
+			if (AnimateShine) ButtonShine.GetComponent<SpriteRenderer>().color = SHINE_TRANSPARENT;
 			return;
 		}
 		
@@ -110,6 +112,7 @@ public class CarouselItem : MonoBehaviour
 			{
 				m_fGrowTimer = 0.0f;
 				transform.localScale = Vector3.one * 1.0f;
+				return;
 			}
 			
 			m_fGrowTimer -= Time.smoothDeltaTime * 60.0f;
@@ -146,7 +149,7 @@ public class CarouselItem : MonoBehaviour
 		}
 		
 		string firstHalf = text.Substring(0, index + 1);
-		string secondHalf = text.Substring(index + (text.Substring(index + 1, 1).Equals(" ") ? 2 : 1), text.Length - index - 1);
+		string secondHalf = text.Substring(index + (text.Substring(index + 1, 1).Equals(" ") ? 2 : 1));
 		
 		firstHalf = SplitLine(firstHalf, threshold);
 		secondHalf = SplitLine(secondHalf, threshold);

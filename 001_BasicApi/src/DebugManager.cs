@@ -33,9 +33,9 @@ public class DebugManager : MonoBehaviour {
 	void Awake () {
 		Debug.LogError("DebugManager::Awake() - Started and printing on " + (OutputToConsole ? "Console" : "Screen"));
 		if (instance != null) {
-			// A second copy destroys its own GameObject, but the rest of Awake still runs on it,
-			// including ReadTotalTime.
+			// A second copy destroys its own GameObject and stops here, so the total time is kept.
 			DestroyImmediate(gameObject);
+			return;
 		} else {
 			instance = this;
 			// Only the first instance survives scene loads, so only it tracks total play time.
@@ -151,9 +151,7 @@ public class DebugManager : MonoBehaviour {
 	}
 	
 	private void LayoutTexts() {
-		// The loop stops before the last text, so the newest line keeps its default position until
-		// another line is added.
-		for (int i = 0; i < m_arrTexts.Count-1; i++) {
+		for (int i = 0; i < m_arrTexts.Count; i++) {
 			// Scrolling texts are placed below all static texts, offset by the static count.
 			m_arrTexts[i].transform.position = DebugManager.ORIGINAL_POSITION - (DebugManager.TEXT_OFFSET * (i + m_arrStaticTexts.Count));
 			m_arrTexts[i].fontSize = m_nFontSize;
@@ -177,7 +175,9 @@ public class DebugManager : MonoBehaviour {
 	}
 		
 	public void OnApplicationQuit() {
-    	// Time is saved only on quit, so a killed process keeps the previously stored total.
+    	// Time is saved only on quit, so a killed process keeps the previously stored total. The
+    	// time since the last level load is added first.
+    	TotalTimeInSeconds += (int)(DateTime.Now - m_oldTime).TotalSeconds;
     	WriteTotalTime();
     }
 	

@@ -365,7 +365,7 @@ public class EndGameScreen : BaseMenu
     {        
         if (UserManager.GameState == MainLogic.GameState.SinglePlayer)
         {
-            ScoreText.text = MainLogic.ChallengeData != null ? L.L("TXT_TITLE_CHALLENGE_WIN") : L.L("SCORE") + UserManager.LastScore;
+            ScoreText.text = MainLogic.ChallengeData != null ? L.L(UserManager.LastWin ? "TXT_TITLE_CHALLENGE_WIN" : "TXT_TITLE_CHALLENGE_LOSE") : L.L("SCORE") + UserManager.LastScore;
         }
         else
         {
@@ -373,8 +373,8 @@ public class EndGameScreen : BaseMenu
         }
         CoinTexture.enabled = false;
         UserManager.CoinsToAdd = false;
-        // Only challenges bounce the score when the count finishes.
-        m_nBounceTimer = MainLogic.ChallengeData == null ? 0 : BOUNCE_DURATION;
+        // Only won challenges bounce the score when the count finishes.
+        m_nBounceTimer = MainLogic.ChallengeData == null || !UserManager.LastWin ? 0 : BOUNCE_DURATION;
         m_nCoinsToAdd = -1;
     }
 

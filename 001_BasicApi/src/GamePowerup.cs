@@ -213,7 +213,7 @@ public class GamePowerup{
 			// While the text is still coming in, the icon outro delay keeps being rearmed, so the
 			// icon cannot start its outro before the text finishes.
 			m_nOutroAnimationDelay = ANIMATION_DELAY;
-		}else if(m_nOutroAnimationDelay > 0){
+		}else if(m_nOutroTextAnimationDelay > 0){
 			posText = Vector3.MoveTowards(m_powerupText.transform.position, b? TEXT_FINAL_F_POSITION : TEXT_FINAL_POSITION, m_bFast? 0.8f : 0.5f);
 			m_nOutroTextAnimationDelay -= m_bFast? 3 : 1;
 		}

@@ -647,8 +647,8 @@ public class MainLogic : BaseScreen
                 if (m_bWildcard)
                 {
                     wildcardsToBreak.Add(circle);
-                    // With magnet on, every circle of the same colour breaks as well. The same
-                    // circle can be listed twice.
+                    // With magnet on, every circle of the same colour breaks as well. A circle
+                    // listed twice breaks once.
                     if (m_bMagnet)
                     {
                         foreach (GameObject wildcard in m_arrCircles)
@@ -676,7 +676,7 @@ public class MainLogic : BaseScreen
             m_arrCircles.Remove(circle);
             if (!m_arrAvailableCircles.Contains(circle)) m_arrAvailableCircles.Add(circle);
         }
-        foreach (GameObject wildcard in wildcardsToBreak)
+        foreach (GameObject wildcard in wildcardsToBreak.Distinct())
         {
             StartAnimating(wildcard, true);
         }
@@ -1068,7 +1068,7 @@ public class MainLogic : BaseScreen
         {
             case PowerupManager.PowerupType.Life:
                 {
-					// Lives at the maximum fall through to Speed, and Speed past the maximum falls
+					// Lives at the maximum fall through to Speed, and Speed at the maximum falls
 					// through to MoreColors, so a draw is never wasted.
 					if (m_arrLives.Count >= ConstantManager.GAME_MAX_LIVES) goto case PowerupManager.PowerupType.Speed;
 					SoundManager.GetInstance().PlaySound(SoundManager.SoundType.LIFE);
@@ -1089,7 +1089,7 @@ public class MainLogic : BaseScreen
             case PowerupManager.PowerupType.Speed:
 				SoundManager.GetInstance().PlaySound(SoundManager.SoundType.SPEED);
 				change = PowerupManager.PowerupType.Speed;
-                if (s_fSpeed > ConstantManager.GAME_MAX_SPEED) goto case PowerupManager.PowerupType.MoreColors;
+                if (s_fSpeed >= ConstantManager.GAME_MAX_SPEED) goto case PowerupManager.PowerupType.MoreColors;
                 else
                 {
                     break; 
@@ -1285,8 +1285,8 @@ public class MainLogic : BaseScreen
         m_objGrowingCircle.GetComponent<CircleLogic>().GrowToMax();
 
         m_objGrowingCircle.GetComponent<CircleLogic>().SetColor(DefaultState == GameState.MultiPlayer && MultiplayerLogic.Mode != MultiplayerManager.MultiplayerMode.PlayBot ? m_nNextColor : GetRandomColor());
-        // The flash uses m_nNextColor even when the circle took GetRandomColor.
-        m_objFlashColor = ConstantManager.COLORS[m_nNextColor];
+        // The flash takes the colour the growing circle took.
+        m_objFlashColor = ConstantManager.COLORS[m_objGrowingCircle.GetComponent<CircleLogic>().ColorIndex];
         SetFlashing();
     }
 
@@ -1470,7 +1470,7 @@ public class MainLogic : BaseScreen
 	public bool SwipeCircle(int number, bool random)
 	{
 		CircleLogic main = MainCircle.GetComponent<CircleLogic>();
-		foreach (GameObject circle in m_arrCircles)
+		foreach (GameObject circle in m_arrCircles.ToList())
 		{
             if (random)
             {

@@ -113,9 +113,9 @@ public class MenuStyle {
                 y = (mode == BaseMenu.BaseButton.ButtonMode.BigButton ? -m_baseRect.height : 0);
                 width = (mode == BaseMenu.BaseButton.ButtonMode.SmallButtonLeft || mode == BaseMenu.BaseButton.ButtonMode.SmallButtonRight ? 0.5f : 1.0f) * m_baseRect.width;
                 height = (mode == BaseMenu.BaseButton.ButtonMode.BigButton ? 2 : 1) * m_baseRect.height;
-                // Rows are 11% of the height apart and start at 30%; value moves buttons
+                // Rows are 11% of the height apart and start at 30%; value, in pixels, moves buttons
                 // vertically here.
-                y += m_baseRect.position.y + m_nHeight * (ButtonOffsetVertical * index - value + 0.30f);
+                y += m_baseRect.position.y + m_nHeight * (ButtonOffsetVertical * index + 0.30f) - value;
                 break;
             default:
                 x = 0.0f;

@@ -76,7 +76,7 @@ public class MultiplayerLogic : MonoBehaviour, RealTimeMultiplayerListener {
         m_logic = MainGame.GetComponent<MainLogic>();
 
         // Bot mode, or an unauthenticated user, skips room setup and calls OnRoomConnected(true)
-        // directly, so m_opponent is only set on this path.
+        // directly, so m_opponent is only set on this path, where the match is a bot match.
         if(Social.localUser.authenticated 
         && Mode != MultiplayerManager.MultiplayerMode.PlayBot) {
             switch(Mode) {
@@ -110,9 +110,8 @@ public class MultiplayerLogic : MonoBehaviour, RealTimeMultiplayerListener {
         }
         else {
             // Play against a bot.
+            Mode = MultiplayerManager.MultiplayerMode.PlayBot;
             m_opponent = MultiplayerManager.GetInstance().GetRandomOpponent();
-            // Relies on Mode being PlayBot; an unauthenticated user in another mode reaches the
-            // room branch of OnRoomConnected with no room.
             OnRoomConnected(true);
 
             OverlayManager.GetInstance().SetVisible(false);
@@ -318,6 +317,8 @@ public class MultiplayerLogic : MonoBehaviour, RealTimeMultiplayerListener {
 			UserManager.LastScore = Mathf.Abs(ConstantManager.MP_TARGET);
 			UserManager.CoinsToAdd = true;
 
+			// The match is decided: the bot and the scoring stop.
+			m_bStarted = false;
 			m_bEnded = true;
 
 			MultiplayerUi.GetComponent<MultiplayerUi>().EndGame("DISCONNECTED");

@@ -54,12 +54,12 @@ public class MultiplayerMessage {
     }
 
     /// <summary>
-    /// Sets only the value. The name stays " ", so a Ping built here and sent would compare by that
-    /// name.
+    /// Sets the name and the value.
     /// </summary>
     public MultiplayerMessage(string _name, int _value) {
         Type = MessageType.End;
 
+        Name = _name;
         Value = _value;
     }
 

@@ -17,6 +17,7 @@ public class NotificationManager : MonoBehaviour {
 			DontDestroyOnLoad( this );
 		} else {
 			DestroyImmediate( this );
+			return;
 		}
 
 		GameThrive.Init( AppKey, AndroidKey, HandleNotification );
@@ -118,6 +119,7 @@ public class NotificationManager : MonoBehaviour {
 			// later.
 			m_strMessage = string.Empty;
 			m_strTitle = string.Empty;
+			m_strImgL = m_strImgR = null;
 			m_bShowPopup = false;
 		}
 	}

@@ -313,8 +313,8 @@ public class ScoreOverlay : BaseOverlay {
 			m_NewPosition = Flipped ? PositionFlipped : PositionNotFlipped;
 			// Squash-and-stretch toward (0.5, 1.5) in the first half. The second half eases back
 			// to a normal scale.
-			m_NewScale = new Vector3( Util.ElasticEaseIn( Timer - m_nTimer, 1.0f, m_ScaleDistortH.x - 1.0f, Timer ),
-									  Util.ElasticEaseIn( Timer - m_nTimer, 1.0f, m_ScaleDistortH.y - 1.0f, Timer ),
+			m_NewScale = new Vector3( Util.ElasticEaseIn( Timer - m_nTimer, 1.0f, m_ScaleDistortH.x - 1.0f, HalfTimer ),
+									  Util.ElasticEaseIn( Timer - m_nTimer, 1.0f, m_ScaleDistortH.y - 1.0f, HalfTimer ),
 									  1.0f );
 			--m_nTimer;
 		} else if( m_nTimer == m_nHalfTimer ){
@@ -323,8 +323,8 @@ public class ScoreOverlay : BaseOverlay {
 			--m_nTimer;
 		} else if ( m_nTimer > 0 ) {
 			m_NewPosition = Flipped ? PositionFlipped : PositionNotFlipped;
-			m_NewScale = new Vector3( Util.ElasticEaseOut( HalfTimer - m_nTimer, m_ScaleDistortH.x, 1.0f - m_ScaleDistortH.x, Timer ),
-			                          Util.ElasticEaseOut( HalfTimer - m_nTimer, m_ScaleDistortH.y, 1.0f - m_ScaleDistortH.y, Timer ),
+			m_NewScale = new Vector3( Util.ElasticEaseOut( HalfTimer - m_nTimer, m_ScaleDistortH.x, 1.0f - m_ScaleDistortH.x, HalfTimer ),
+			                          Util.ElasticEaseOut( HalfTimer - m_nTimer, m_ScaleDistortH.y, 1.0f - m_ScaleDistortH.y, HalfTimer ),
 			                          1.0f );
 			--m_nTimer;
 		} else {
@@ -347,12 +347,12 @@ public class ScoreOverlay : BaseOverlay {
 
 		int totalScore = PlayerPrefs.GetInt( "TOTAL_SCORE", 0 );
 		totalScore += m_nUpdatedScore;
-		// The total is saved only when it differs from the new score. It is actually a running
-		// average like SessionAverage, despite its name.
+		// The first total is the new score as is. It is actually a running average like
+		// SessionAverage, despite its name.
 		if( totalScore != m_nUpdatedScore ){
 			totalScore /= 2;
-			PlayerPrefs.SetInt( "TOTAL_SCORE", totalScore );
 		}
+		PlayerPrefs.SetInt( "TOTAL_SCORE", totalScore );
 
 		int maxScore = PlayerPrefs.GetInt( "MAX_SCORE", 0 );
 		if( maxScore < m_nUpdatedScore ) PlayerPrefs.SetInt( "MAX_SCORE", m_nUpdatedScore );
@@ -378,8 +378,9 @@ public class ScoreOverlay : BaseOverlay {
 
 		}
 
-		// A zero score skips all achievement tracking and score publishing.
-		if( UserManager.LastScore == 0 ){
+		// A zero score skips all achievement tracking and score publishing, except that a
+		// multiplayer game below the target still ends the win streak.
+		if( UserManager.LastScore == 0 && UserManager.GameState != MainLogic.GameState.MultiPlayer ){
 			return;
 		} 
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class Wyvern : MonoBehaviour
 {
@@ -86,8 +87,16 @@ public class Wyvern : MonoBehaviour
                 yield return webRequest;
                 if (String.IsNullOrEmpty(webRequest.error))
                 {
-                    m_xmlDoc.LoadXml(webRequest.text);
-                    ParseXml();
+                    // A body that does not read as the config is logged, and Init still completes.
+                    try
+                    {
+                        m_xmlDoc.LoadXml(webRequest.text);
+                        ParseXml();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogError("XMLERROR: " + e.Message);
+                    }
                     m_cbInit();
                 }
                 else
@@ -111,9 +120,8 @@ public class Wyvern : MonoBehaviour
 
     private void ParseXml()
     {
-        // The root is taken as the first child node, and its name must match RootElementName or
-        // nothing is applied.
-        XmlNode root = m_xmlDoc.ChildNodes[0];        
+        // The root element's name must match RootElementName or nothing is applied.
+        XmlNode root = m_xmlDoc.DocumentElement;
 
         if (root.Name != RootElementName)
         {
@@ -282,7 +290,7 @@ public class Wyvern : MonoBehaviour
         }
 
         float result;
-        return float.TryParse(m_arrValues[name], out result) ? result : (float?)null;
+        return float.TryParse(m_arrValues[name], NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : (float?)null;
     }
 
     public int? GetInt(string name)
