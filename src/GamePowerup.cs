@@ -201,12 +201,12 @@ public class GamePowerup{
 		m_powerupText.text = m_sName;
 
 		Vector3 posText = m_powerupText.transform.position;
-		bool b = false;
+		bool flipped = false;
 		if(m_mainLogic != null){
-			b = m_mainLogic.GetFlipped();
+			flipped = m_mainLogic.GetFlipped();
 		}
 		if(m_nIntroTextAnimationDelay > 0){
-			posText = Vector3.MoveTowards(m_powerupText.transform.position, b? POWERUP_TEXT_F_POSITION : POWERUP_TEXT_POSITION, m_bFast? 0.8f : 0.5f);
+			posText = Vector3.MoveTowards(m_powerupText.transform.position, flipped? POWERUP_TEXT_F_POSITION : POWERUP_TEXT_POSITION, m_bFast? 0.8f : 0.5f);
 			// In fast mode the counter drops by 3 per frame, so a delay of 50 lasts 17 frames
 			// instead of 50.
 			m_nIntroTextAnimationDelay -= m_bFast? 3 : 1;
@@ -214,7 +214,7 @@ public class GamePowerup{
 			// icon cannot start its outro before the text finishes.
 			m_nOutroAnimationDelay = ANIMATION_DELAY;
 		}else if(m_nOutroTextAnimationDelay > 0){
-			posText = Vector3.MoveTowards(m_powerupText.transform.position, b? TEXT_FINAL_F_POSITION : TEXT_FINAL_POSITION, m_bFast? 0.8f : 0.5f);
+			posText = Vector3.MoveTowards(m_powerupText.transform.position, flipped? TEXT_FINAL_F_POSITION : TEXT_FINAL_POSITION, m_bFast? 0.8f : 0.5f);
 			m_nOutroTextAnimationDelay -= m_bFast? 3 : 1;
 		}
 
@@ -264,22 +264,22 @@ public class GamePowerup{
 		// Slot shrinking only happens for powerups given a shrink index of zero or more. SetFast
 		// forces it even before activation.
 		if(((m_bActivated && !m_bStopped) || m_bFast) && m_nShrink >= 0){
-			Vector3 destiny = b? POWERUP_ICON_F_ACTIVE_POSITION : POWERUP_ICON_ACTIVE_POSITION;
+			Vector3 destiny = flipped? POWERUP_ICON_F_ACTIVE_POSITION : POWERUP_ICON_ACTIVE_POSITION;
 			// Indexes 0, 1, 3 and 4 are offset from the active position. Any other index,
 			// including 2, lands exactly on it. The sign of the x offset follows the flipped
 			// layout.
 			switch(m_nShrink){
 				case 0:
-					destiny += new Vector3((b? 1 : -1) * 0.29f, 1.1f, 0);
+					destiny += new Vector3((flipped? 1 : -1) * 0.29f, 1.1f, 0);
 					break;
 				case 1:
-					destiny += new Vector3((b? 1 : -1) * 0.25f, 0.52f, 0);
+					destiny += new Vector3((flipped? 1 : -1) * 0.25f, 0.52f, 0);
 					break;
 				case 3:
-					destiny += new Vector3((b? -1 : 1) * 0.4f, -0.42f, 0);
+					destiny += new Vector3((flipped? -1 : 1) * 0.4f, -0.42f, 0);
 					break;
 				case 4:
-					destiny += new Vector3((b? -1 : 1) * 0.91f, -0.69f, 0);
+					destiny += new Vector3((flipped? -1 : 1) * 0.91f, -0.69f, 0);
 					break;
 			}
 			pos = Vector3.MoveTowards(m_object.transform.position, destiny, m_bFast? 0.8f : 0.1f);
@@ -296,10 +296,10 @@ public class GamePowerup{
 			}
 		}else if(m_bInitiated){
 			if(m_nIntroAnimationDelay > 0){
-				pos = Vector3.MoveTowards(m_object.transform.position, b? POWERUP_ICON_F_POSITION : POWERUP_ICON_POSITION, 0.3f);
+				pos = Vector3.MoveTowards(m_object.transform.position, flipped? POWERUP_ICON_F_POSITION : POWERUP_ICON_POSITION, 0.3f);
 				m_nIntroAnimationDelay--;
 			}else if(m_nOutroAnimationDelay > 0 && m_nShrink < 0){
-				pos = Vector3.MoveTowards(m_object.transform.position, b? INTRO_F_POSITION : INTRO_POSITION, 0.3f);
+				pos = Vector3.MoveTowards(m_object.transform.position, flipped? INTRO_F_POSITION : INTRO_POSITION, 0.3f);
 				m_nOutroAnimationDelay--;
 			}
 		}
@@ -333,18 +333,18 @@ public class GamePowerup{
 				// Resetting the per-game collected counter after a purchase means bought powerups
 				// do not count toward collecting in that game.
 				AchievementManager.GetInstance().Track("PW_COLLECTED_GAME", 0, AchievementManager.TargetType.Overwrite);
-				// c counts the buyable powerups and b counts those collected in this game. PW_ALL
+				// buyableCount counts the buyable powerups and collectedCount counts those collected in this game. PW_ALL
 				// is recorded only when every buyable one has been collected. With no buyable
 				// powerups both are 0, so it is recorded as well.
-				int b = 0, c = 0;
+				int collectedCount = 0, buyableCount = 0;
 				foreach(GamePowerup g in PowerupManager.GetInstance().GetPowerups()){
 					if(g != null && g.IsBuyable()){
-						c++;
+						buyableCount++;
 						if(AchievementManager.GetInstance().Get("PW_" + g.GetTargetString() + "_COLLECTED_GAME") >= 1)
-							b++;
+							collectedCount++;
 					}
 				}
-				if(c == b)
+				if(buyableCount == collectedCount)
 					AchievementManager.GetInstance().Track("PW_ALL", 1, AchievementManager.TargetType.Overwrite);
 				TrackingManager.GetInstance().Track(TrackingManager.TrackingType.Gameplay, new string[]{"Powerup", m_powerupType.ToString()});
 			}
@@ -371,8 +371,7 @@ public class GamePowerup{
 		// lower.
 		if(m_nButtonDisabledTimer >= 0)
 			rect = new Rect(rect.x, rect.y + (float)m_nButtonDisabledTimer/(float)m_nButtonDisabledDuration * rect.height * 0.8f, rect.width, rect.height);
-		Color buttonColor = new Color(1, 1, 1, alpha);
-		GUI.color = buttonColor;
+		GUI.color = new Color(1, 1, 1, alpha);
 		if(m_nButtonDisabledTimer > 0)
 			GUI.color = new Color(0.5f, 0.5f, 0.5f, alpha);
 		if (GUI.Button(rect, m_toolButtonIcon.sprite.texture, m_toolStyle)){

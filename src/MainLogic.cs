@@ -28,7 +28,7 @@ public class MainLogic : BaseScreen
 	private static float s_fSpeed = ConstantManager.GAME_INITIAL_SPEED;
 	private static float s_fSpawnDirection = 1;
 	private static int s_nScore = 0;
-	private static float s_nTimer = 0;
+	private static float s_fTimer = 0;
 	private static int s_nLivesLeft = 0; 
 	private static int s_nFirstColor = 0;
 	private static int s_nColorFlashDuration = 51;
@@ -51,12 +51,12 @@ public class MainLogic : BaseScreen
     private GameObject m_objGrowingCircle;
 
     private bool m_bInputEnabled = true;
-    private int m_nMainInitialCircles = 1;
+    private int m_nMainInitialCircles = ConstantManager.MAIN_INITIAL_CIRCLES;
     private GameObject m_objFirstCircle;
 
     private int m_nRangeOffset;
-    private int oldColor = -1;
-    private Color m_objFlashColor;
+    private int m_nOldColor = -1;
+    private Color m_flashColor;
 
     private bool m_bSwitchingLives = false;
     private bool m_bReverse = false;
@@ -147,8 +147,8 @@ public class MainLogic : BaseScreen
 		// and 1.5 for the main circle.
 		s_vecOriginalPosition.x = DefaultState == GameState.MultiPlayer ? 0 : -1.5f;
 
-        MainCircle.transform.position = new Vector3(DefaultState == GameState.MultiPlayer ? 3 : 1.5f, s_fSpawnDirection * -2.2f, 0.1f);
-        OpponentCircle.transform.position = new Vector3(-3, s_fSpawnDirection * -2.2f, 0.1f);
+        MainCircle.transform.position = new Vector3(DefaultState == GameState.MultiPlayer ? 3 : 1.5f, s_fSpawnDirection * ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
+        OpponentCircle.transform.position = new Vector3(-3, s_fSpawnDirection * ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
         OpponentCircle.SetActive(DefaultState == GameState.MultiPlayer);
 
         foreach (GameObject circle in m_arrCircles)
@@ -266,7 +266,7 @@ public class MainLogic : BaseScreen
             // In challenges the score counts down from the target, and IncreaseScore subtracts.
             // Reaching zero or less means the target was hit.
             s_nScore = ChallengeData.ScoreTarget;
-            s_nTimer = ChallengeData.TimeTarget;
+            s_fTimer = ChallengeData.TimeTarget;
         }
         ShowScore(true);
 
@@ -281,8 +281,8 @@ public class MainLogic : BaseScreen
         if (ChallengeData.Type == ChallengeType.ReachScoreInTime)
         {
             // The time is shown before the decrement, cast down to whole seconds.
-            Score.UpdateTime((int)s_nTimer);
-            s_nTimer -= Time.deltaTime;
+            Score.UpdateTime((int)s_fTimer);
+            s_fTimer -= Time.deltaTime;
         }
 
         bool finished = false;
@@ -291,7 +291,7 @@ public class MainLogic : BaseScreen
             case ChallengeType.ReachScoreInTime:
                 // A timed challenge ends on timeout or on reaching the target, whichever comes
                 // first. Only the score decides win or lose.
-                finished = s_nTimer <= 0 || s_nScore <= 0;
+                finished = s_fTimer <= 0 || s_nScore <= 0;
                 break;
             case ChallengeType.ReachScore:
                 finished = s_nScore <= 0;
@@ -359,11 +359,11 @@ public class MainLogic : BaseScreen
     
 	public int GetRandomColor()
 	{
-		// Starts equal to oldColor so the loop runs at least once. It returns only once it draws a
+		// Starts equal to m_nOldColor so the loop runs at least once. It returns only once it draws a
 		// colour different from the last one set, so the range must hold at least one other
 		// colour.
-		int newColor = oldColor;
-		while (newColor == oldColor)
+		int newColor = m_nOldColor;
+		while (newColor == m_nOldColor)
 		{
 			newColor = s_arrColorRange[Random.Range(0, s_arrColorRange.Count)];
 		}
@@ -380,7 +380,7 @@ public class MainLogic : BaseScreen
         LayoutLives();
         
         // Remembered so GetRandomColor never returns the same colour twice in a row.
-        oldColor = newColor;
+        m_nOldColor = newColor;
         Score.UpdateScore(col);
         if (IntroTutorial != null) IntroTutorial.SetColor(newColor);
         if (DefaultState == GameState.SinglePlayer || m_gameState != GameState.Tutorial) Camera.main.backgroundColor = bkCol;
@@ -441,9 +441,9 @@ public class MainLogic : BaseScreen
             // Each channel is the flash colour plus sin(0.3·counter) times its distance to white.
             // At counter 5, sin(1.5) is about 1, which gives near white. From about 11 to 20 the
             // sine is negative, so the tint goes darker than the flash colour.
-            Color cls = new Color(m_objFlashColor.r + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_objFlashColor.r), m_objFlashColor.g + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_objFlashColor.g), m_objFlashColor.b + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_objFlashColor.b));
+            Color tint = new Color(m_flashColor.r + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_flashColor.r), m_flashColor.g + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_flashColor.g), m_flashColor.b + Mathf.Sin(0.3f * m_nBackgroundColorCounter) * (1 - m_flashColor.b));
             // The last step always restores plain white.
-            Background.GetComponent<SpriteRenderer>().color = m_nBackgroundColorCounter == 0 ? Color.white : cls;
+            Background.GetComponent<SpriteRenderer>().color = m_nBackgroundColorCounter == 0 ? Color.white : tint;
         }
     }
 
@@ -453,9 +453,9 @@ public class MainLogic : BaseScreen
         {
             // The replacement life slides to the mirror of the spawn column and grows to scale
             // 0.5.
-            Vector3 targetPosition = new Vector3(-s_vecOriginalPosition.x, -2.2f, 0.1f);
+            Vector3 targetPosition = new Vector3(-s_vecOriginalPosition.x, ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
             Vector3 biggerScale = Vector3.one * 0.5f;
-            if (Vector3.Distance(MainCircle.transform.position, targetPosition) > 0.0001f)
+            if (Vector3.Distance(MainCircle.transform.position, targetPosition) > ConstantManager.MAIN_DISTANCE_EPS)
             {
                 // The move is 0.3 times the normal animation speed. The lives are re-laid out
                 // every frame so they follow the new main circle.
@@ -518,18 +518,18 @@ public class MainLogic : BaseScreen
             // Entries can be destroyed elsewhere. Null ones are skipped here and purged below.
             if (circle == null) continue;
             CircleLogic circleLogic = circle.GetComponent<CircleLogic>();
-            Vector3 biggerScale = new Vector3(0.01f, 0.01f, 1);
+            Vector3 smallerScale = new Vector3(0.01f, 0.01f, 1);
             // In reverse, and for circles the opponent swiped, the target is off screen at x ±5
             // instead of the main circle.
             Vector3 targetPosition = new Vector3(m_bReverse || circleLogic.Marked ? (m_bSwipeRight? -5 : 5) : MainCircle.transform.position.x, MainCircle.transform.position.y);
             float distance = Vector3.Distance(circle.transform.position, targetPosition);
-            if (distance > 0.0001f)
+            if (distance > ConstantManager.MAIN_DISTANCE_EPS)
             {
                 // While dying, flights run at 0.1 speed, matching the scroll slowdown in
                 // MoveCircles.
                 circle.transform.position = Vector3.MoveTowards(circle.transform.position, targetPosition, Time.deltaTime * ConstantManager.MAIN_ANIM_SPEED * (m_bDying ? 0.1f : 1f));
                 circle.transform.Rotate(new Vector3(0,0,5 * (Flipped ? 1 : -1)));
-                if (m_bWildcard) circle.transform.localScale = Vector3.MoveTowards(circle.transform.localScale, biggerScale, 0.07f);
+                if (m_bWildcard) circle.transform.localScale = Vector3.MoveTowards(circle.transform.localScale, smallerScale, 0.07f);
             }
             else
             {
@@ -616,7 +616,7 @@ public class MainLogic : BaseScreen
             if (m_objFirstCircle != null)
             {
                 m_objCurrentCircle = m_objFirstCircle;
-                m_objFirstCircle.transform.position = new Vector3(m_objFirstCircle.transform.position.x, -2.2f, 0.1f);
+                m_objFirstCircle.transform.position = new Vector3(m_objFirstCircle.transform.position.x, ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
             }
             return;
         }
@@ -651,11 +651,11 @@ public class MainLogic : BaseScreen
                     // listed twice breaks once.
                     if (m_bMagnet)
                     {
-                        foreach (GameObject wildcard in m_arrCircles)
+                        foreach (GameObject other in m_arrCircles)
                         {
-                            if (wildcard.GetComponent<CircleLogic>().SameColor(circle.GetComponent<CircleLogic>()))
+                            if (other.GetComponent<CircleLogic>().SameColor(circle.GetComponent<CircleLogic>()))
                             {
-                                wildcardsToBreak.Add(wildcard);
+                                wildcardsToBreak.Add(other);
                             }
                         }
                     }
@@ -663,7 +663,7 @@ public class MainLogic : BaseScreen
             }
 
             // Beyond ±6.5 the circle leaves play and goes back to the pool for reuse.
-            if (circle.transform.position.y < -6.5f || circle.transform.position.y > 6.5f)
+            if (circle.transform.position.y < ConstantManager.MAIN_MIN_Y || circle.transform.position.y > ConstantManager.MAIN_MAX_Y)
             {
                 circlesToMove.Add(circle);
             }
@@ -745,11 +745,11 @@ public class MainLogic : BaseScreen
                     // The last remaining main circle loses its half halo.
                     mainLogic.SetHalfHalo(false);
                 }
-                if (PowerupManager.GetInstance().GetPowerups()[6].IsVisible()) // Magnet
+                if (PowerupManager.GetInstance().GetPowerups()[(int)PowerupManager.PowerupType.Magnet].IsVisible()) // Magnet
                 {
                     mainLogic.SetMagnet(true);
                 }
-                else if (PowerupManager.GetInstance().GetPowerups()[9].IsVisible()) // Wildcard
+                else if (PowerupManager.GetInstance().GetPowerups()[(int)PowerupManager.PowerupType.Wildcard].IsVisible()) // Wildcard
                 {
                     mainLogic.SetWildcard(true);
                 }
@@ -795,16 +795,16 @@ public class MainLogic : BaseScreen
     /// Returns false when nothing was launched. In multiplayer splitting mode the first hit on an
     /// intact circle sends a clone and leaves the original broken, showing the other half.
     /// </summary>
-    private bool StartAnimating(GameObject obj, bool localSwipe)
+    private bool StartAnimating(GameObject circle, bool localSwipe)
     {
-        CircleLogic logic = obj.GetComponent<CircleLogic>();
+        CircleLogic logic = circle.GetComponent<CircleLogic>();
 	    bool marked = logic != null ? logic.Marked : false;
 		bool broken = logic != null ? logic.IsBroken() : true;
 		bool right = logic != null ? logic.IsRight() : true;
 
         if (!broken && m_bCircleSplitting)
         {
-            GameObject clone = Instantiate(CircleTemplate, obj.transform.position, Quaternion.identity) as GameObject;
+            GameObject clone = Instantiate(CircleTemplate, circle.transform.position, Quaternion.identity) as GameObject;
             CircleLogic copy = clone.GetComponent<CircleLogic>();
             copy.SetColor(logic.ColorIndex);
             copy.Marked = marked;
@@ -821,8 +821,8 @@ public class MainLogic : BaseScreen
             // Marked means the opponent swiped it, and that decides both its target and its
             // scoring.
             logic.Marked = !localSwipe;
-            m_arrAnimatingCircles.Add(obj);
-            m_arrCircles.Remove(obj);
+            m_arrAnimatingCircles.Add(circle);
+            m_arrCircles.Remove(circle);
         }
         else return false;
 
@@ -1138,12 +1138,12 @@ public class MainLogic : BaseScreen
 
                         if (m_objGrowingCircle != null)
                         {
-                            CircleLogic ml = m_objGrowingCircle.GetComponent<CircleLogic>();
-                            if (ml != null)
+                            CircleLogic growing = m_objGrowingCircle.GetComponent<CircleLogic>();
+                            if (growing != null)
                             {
                                 // The grown circle's colour becomes the new main colour before it
                                 // is destroyed.
-                                SetRandomColor(ml.ColorIndex);
+                                SetRandomColor(growing.ColorIndex);
                             }
                         }
                         LayoutLives();
@@ -1187,7 +1187,7 @@ public class MainLogic : BaseScreen
 						// colour is excluded here.
 						while (newColor == currentColor)
 						{
-							newColor = Random.Range(System.Math.Min((int)(0 + m_nRangeOffset), ConstantManager.COLORS.Length - 3), System.Math.Min((int)(ConstantManager.MAIN_MAX_COLORS + m_nRangeOffset), ConstantManager.COLORS.Length - 1));
+							newColor = Random.Range(System.Math.Min(0 + m_nRangeOffset, ConstantManager.COLORS.Length - 3), System.Math.Min(ConstantManager.MAIN_MAX_COLORS + m_nRangeOffset, ConstantManager.COLORS.Length - 1));
 						}
 						s_arrColorRange.Add(newColor);
 					}
@@ -1286,7 +1286,7 @@ public class MainLogic : BaseScreen
 
         m_objGrowingCircle.GetComponent<CircleLogic>().SetColor(DefaultState == GameState.MultiPlayer && MultiplayerLogic.Mode != MultiplayerManager.MultiplayerMode.PlayBot ? m_nNextColor : GetRandomColor());
         // The flash takes the colour the growing circle took.
-        m_objFlashColor = ConstantManager.COLORS[m_objGrowingCircle.GetComponent<CircleLogic>().ColorIndex];
+        m_flashColor = ConstantManager.COLORS[m_objGrowingCircle.GetComponent<CircleLogic>().ColorIndex];
         SetFlashing();
     }
 
@@ -1346,12 +1346,12 @@ public class MainLogic : BaseScreen
         Flipped = !m_bSwipeRight;
         // Spawn column and main circle swap sides together, staying mirror images.
         s_vecOriginalPosition.x = -s_vecOriginalPosition.x;
-        MainCircle.transform.position = new Vector3(-s_vecOriginalPosition.x, -2.2f, 0.1f);
-        OpponentCircle.transform.position = new Vector3(s_vecOriginalPosition.x, -2.2f, 0.1f);
+        MainCircle.transform.position = new Vector3(-s_vecOriginalPosition.x, ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
+        OpponentCircle.transform.position = new Vector3(s_vecOriginalPosition.x, ConstantManager.MAIN_CIRCLE_Y_POS, ConstantManager.MAIN_CIRCLE_Z_POS);
 
         if (m_objGrowingCircle != null)
         {            
-            m_objGrowingCircle.transform.position = new Vector3(-s_vecOriginalPosition.x, -2.2f, 0f);
+            m_objGrowingCircle.transform.position = new Vector3(-s_vecOriginalPosition.x, ConstantManager.MAIN_CIRCLE_Y_POS, 0f);
         }
 
         foreach (GameObject circle in m_arrCircles)
@@ -1392,7 +1392,7 @@ public class MainLogic : BaseScreen
     {
         m_bWildcard = true;
         MainCircle.GetComponent<CircleLogic>().SetWildcard(true);
-        m_objFlashColor = new Color(0.1f, 0.1f, 0.1f);
+        m_flashColor = new Color(0.1f, 0.1f, 0.1f);
         m_nBackgroundColorCounter = s_nColorFlashDuration + 200;
     }
 
@@ -1444,13 +1444,13 @@ public class MainLogic : BaseScreen
 		total = m_arrCircles.Count;
 		correct = 0;
 
-		CircleLogic clogic = MainCircle.GetComponent<CircleLogic>();
-        foreach (GameObject c in m_arrCircles)
+		CircleLogic main = MainCircle.GetComponent<CircleLogic>();
+        foreach (GameObject circle in m_arrCircles)
 		{
 			// Circles beyond ±MP_CIRCLE_RANGE in y are not counted as correct.
-			if (Mathf.Abs(c.transform.position.y) > ConstantManager.MP_CIRCLE_RANGE) continue;
-			CircleLogic logic = c.GetComponent<CircleLogic>();
-			correct += (!logic.Marked && logic.SameColor(clogic) ? 1 : 0);
+			if (Mathf.Abs(circle.transform.position.y) > ConstantManager.MP_CIRCLE_RANGE) continue;
+			CircleLogic logic = circle.GetComponent<CircleLogic>();
+			correct += (!logic.Marked && logic.SameColor(main) ? 1 : 0);
 		}
 
 	}
