@@ -154,16 +154,16 @@ public class MultiplayerLogic : MonoBehaviour, RealTimeMultiplayerListener {
                 m_nSeed = UnityEngine.Random.Range(0, int.MaxValue);
 
                 // Get first player if it's not self.
-                Participant A = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants()[0];
+                Participant participantA = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants()[0];
                 // Assumes exactly two connected participants; fewer makes the index throw.
-                Participant B = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants()[1];
+                Participant participantB = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants()[1];
 
-                // Check if A is self, and obtain B in that case.
-                Participant H = B.ParticipantId == PlayGamesPlatform.Instance.RealTime.GetSelf().ParticipantId
-                    ? A : B;
+                // Check if participantA is self, and obtain participantB in that case.
+                Participant opponent = participantB.ParticipantId == PlayGamesPlatform.Instance.RealTime.GetSelf().ParticipantId
+                    ? participantA : participantB;
 
                 // Fetch name.
-                s_strOpponentName = H.DisplayName;
+                s_strOpponentName = opponent.DisplayName;
                 localName = PlayGamesPlatform.Instance.RealTime.GetSelf().DisplayName;
 
                 // Handshake with Opponent.

@@ -139,8 +139,7 @@ public class MultiplayerMessage {
 		UTF8Encoding u8 = new UTF8Encoding();
 		List<byte> list = new List<byte>();
 
-		byte[] message = BitConverter.GetBytes((int)Type);
-		list.AddRange(message);
+		list.AddRange(BitConverter.GetBytes((int)Type));
 
 		byte[] nameLength = BitConverter.GetBytes(u8.GetByteCount(Name));
 		byte[] nameString = u8.GetBytes(Name);
@@ -148,8 +147,7 @@ public class MultiplayerMessage {
 		list.AddRange(nameLength);
 		list.AddRange(nameString);
 
-		byte[] value = BitConverter.GetBytes(Value);
-		list.AddRange(value);
+		list.AddRange(BitConverter.GetBytes(Value));
 
 		byte[] idLength = BitConverter.GetBytes(u8.GetByteCount(Id));
 		byte[] idString = u8.GetBytes(Id);
@@ -184,8 +182,7 @@ public class MultiplayerMessage {
 			list.AddRange(generated);
 		}
 
-		byte[] powerupType = BitConverter.GetBytes((int)PowerupType);
-		list.AddRange(powerupType);
+		list.AddRange(BitConverter.GetBytes((int)PowerupType));
 
 		return list.ToArray();
 	}

@@ -57,7 +57,7 @@ public class MultiplayerOpponent {
         if(checkCount - m_nLastDecision > (11 - (m_nSpeed) + birthLuckSeed)) {
             // Adding 4 raises the ratio when few circles are correct; e.g. 2 correct of 6 gives
             // 1.0, times accuracy.
-            float ratio = (4f + (float)correctCircles) / (float) totalCircles;
+            float ratio = (4f + correctCircles) / totalCircles;
             ratio *= m_nAccuracy;
 
             if(ratio > (2 + birthLuckSeed)) {

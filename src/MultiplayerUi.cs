@@ -91,12 +91,12 @@ public class MultiplayerUi : MonoBehaviour {
 			m_nPowerupAnimation--;
 			// Runs from 1 down to 0 over 100 frames, so scale grows 0 to 2. Alpha is twice that,
 			// clamped, so it stays opaque until halfway and then fades out.
-			float powerupSize = ((float) m_nPowerupAnimation)/POWERUP_ANIMATION;
-			PowerupIcon.transform.localScale = Vector3.one * (2*(1-powerupSize));
+			float powerupRemaining = ((float) m_nPowerupAnimation)/POWERUP_ANIMATION;
+			PowerupIcon.transform.localScale = Vector3.one * (2*(1-powerupRemaining));
 
 			SpriteRenderer spriteRenderer = PowerupIcon.GetComponent<SpriteRenderer>();
 			Color oldColor = spriteRenderer.color;
-			spriteRenderer.color = new Color(oldColor.r, oldColor.g, oldColor.b, Mathf.Clamp01(powerupSize+powerupSize));
+			spriteRenderer.color = new Color(oldColor.r, oldColor.g, oldColor.b, Mathf.Clamp01(powerupRemaining+powerupRemaining));
 			if(m_nPowerupAnimation <= 0){
 				PowerupIcon.SetActive(false);
 				PowerupIcon.transform.localScale = Vector3.zero;

@@ -76,9 +76,9 @@ public class TutorialScript : MonoBehaviour
 	/// Static fields are shared by all instances and are rewritten in every Awake from the current
 	/// screen size.
 	/// </summary>
-	static Vector2 m_sPurchaseHighlightPosition;
-	static Vector2 m_sSlowHighlightPosition;
-	static Vector2[] m_sPowerupHighlightPosition;
+	static Vector2 s_vecPurchaseHighlightPosition;
+	static Vector2 s_vecSlowHighlightPosition;
+	static Vector2[] s_arrPowerupHighlightPosition;
 
 	int m_nArrowIndex = -1;
 
@@ -119,7 +119,7 @@ public class TutorialScript : MonoBehaviour
 
 			// Init positions
 			m_colorblindRect = new Rect(Screen.width * 0.1f, Screen.height*0.1f, Screen.width*0.8f, Screen.width*0.2f);
-			float ratio = (float)Screen.width/(float)Screen.height;
+			float ratio = (float)Screen.width/Screen.height;
 			// Both axes come from the current y scale, with y stretched by width/height.
 			TextureMain.transform.localScale = new Vector3(TextureMain.transform.localScale.y, TextureMain.transform.localScale.y*ratio, 1);
 
@@ -138,10 +138,10 @@ public class TutorialScript : MonoBehaviour
 		}
 
 		// Set tutorial overlays positions
-		m_sPurchaseHighlightPosition = new Vector2(Screen.width * 0.725f, Screen.height * 0.05f);
-		m_sSlowHighlightPosition = new Vector2(Screen.width * 0.035f, Screen.height * 0.9f);
+		s_vecPurchaseHighlightPosition = new Vector2(Screen.width * 0.725f, Screen.height * 0.05f);
+		s_vecSlowHighlightPosition = new Vector2(Screen.width * 0.035f, Screen.height * 0.9f);
 		// Four tool buttons spaced 20% of the width apart. Entry i is used at swipe count 8+i.
-		m_sPowerupHighlightPosition = new Vector2[4] {new Vector2(Screen.width * 0.215f, Screen.height * 0.9f),
+		s_arrPowerupHighlightPosition = new Vector2[4] {new Vector2(Screen.width * 0.215f, Screen.height * 0.9f),
 													  new Vector2(Screen.width * 0.415f, Screen.height * 0.9f),
 													  new Vector2(Screen.width * 0.615f, Screen.height * 0.9f),
 													  new Vector2(Screen.width * 0.815f, Screen.height * 0.9f)};
@@ -398,7 +398,7 @@ public class TutorialScript : MonoBehaviour
 			m_bAdvanceBySwiping = false;
 
 			// Create highlight arrow
-			NewHighlightArrow(m_sPurchaseHighlightPosition, false);
+			NewHighlightArrow(s_vecPurchaseHighlightPosition, false);
 			break;
 
 		case 7:
@@ -408,7 +408,7 @@ public class TutorialScript : MonoBehaviour
 			OverlayManager.GetInstance().GetOverlay("ToolOverlay").GetComponent<ToolOverlay>().SetTutorial(true, 0);
 
 			// Create highlight arrow
-			NewHighlightArrow(m_sSlowHighlightPosition, true);
+			NewHighlightArrow(s_vecSlowHighlightPosition, true);
 
 			// Disable swiping
 			m_bAdvanceBySwiping = false;
@@ -435,13 +435,13 @@ public class TutorialScript : MonoBehaviour
 				// Two more 
 				m_nMagnetPowerupDelay++;
 			}
-			else if(m_nCorrectSwipes > 7 && m_nCorrectSwipes-7-1 < m_sPowerupHighlightPosition.Length)
+			else if(m_nCorrectSwipes > POWERUP_START && m_nCorrectSwipes-POWERUP_START-1 < s_arrPowerupHighlightPosition.Length)
 			{
 				// Create highlight arrow
-				NewHighlightArrow(m_sPowerupHighlightPosition[m_nCorrectSwipes-7-1], true);
+				NewHighlightArrow(s_arrPowerupHighlightPosition[m_nCorrectSwipes-POWERUP_START-1], true);
 
 				// Display overlay
-				OverlayManager.GetInstance().GetOverlay("ToolOverlay").GetComponent<ToolOverlay>().SetTutorial(true, m_nCorrectSwipes-7);
+				OverlayManager.GetInstance().GetOverlay("ToolOverlay").GetComponent<ToolOverlay>().SetTutorial(true, m_nCorrectSwipes-POWERUP_START);
 
 				// Counts 8 to 11 point at tool button count-8. From here the texts stop following
 				// the swipe count.
@@ -542,12 +542,12 @@ public class TutorialScript : MonoBehaviour
 		ChangeText();
 	}
 
-	void ChangeText(string s)
+	void ChangeText(string text)
 	{
 		// Fonts scale with screen height against 800: at 1600 px, 24 becomes 48.
 		float scale = Screen.height / 800.0f;
 
-		TextMain.text = s;
+		TextMain.text = text;
 		TextMain.transform.position = new Vector3(m_bFlipped?LEFT_X:RIGHT_X, MIDDLE_Y);
 		TextMain.fontSize = (int)((m_bFullscreenText?FULLSCREEN_SIZE:RIGHT_SIZE)*scale);
 		TextIntro.fontSize = TextMain.fontSize;
@@ -559,21 +559,21 @@ public class TutorialScript : MonoBehaviour
 	{
 		// With text changes off, index 0 is always used. Otherwise the count wraps around the
 		// array.
-		int tut = m_bChangeTexts?m_nCorrectSwipes % ConstantManager.TUTORIAL_CORRECT_SWIPES.Length:0;
+		int tutorialIndex = m_bChangeTexts?m_nCorrectSwipes % ConstantManager.TUTORIAL_CORRECT_SWIPES.Length:0;
 
 		// Change text
-		ChangeText(ConstantManager.TUTORIAL_CORRECT_SWIPES, tut, TutorialIcons);
+		ChangeText(ConstantManager.TUTORIAL_CORRECT_SWIPES, tutorialIndex, TutorialIcons);
 	}
 
-	void ChangeText(string[][] array, int tutorialIndex, Texture2D[] textureArray)
+	void ChangeText(string[][] textArray, int tutorialIndex, Texture2D[] textureArray)
 	{
 		float scale = Screen.height / 800.0f;
 
-		string[] tutorialStrings = array[tutorialIndex];
+		string[] tutorialStrings = textArray[tutorialIndex];
 
 		// Get current text
-		string s = tutorialStrings[0].L();
-		string s2 = tutorialStrings.Length>1?tutorialStrings[1].L():string.Empty;
+		string mainText = tutorialStrings[0].L();
+		string secondaryText = tutorialStrings.Length>1?tutorialStrings[1].L():string.Empty;
 		Color color = (m_logic==null)?ConstantManager.COLORS[0]:m_logic.GetColor();
 		// Text starts transparent. Update's fade-in raises the alpha to 1.
 		color = new Color(color.r, color.g, color.b, 0);
@@ -581,7 +581,7 @@ public class TutorialScript : MonoBehaviour
 		// Fade in
 		m_bFadeTextIn = true;
 
-		TextMain.text = s;
+		TextMain.text = mainText;
 		TextMain.color = color;
 		// Fullscreen text is centred. Otherwise it sits right, or left when flipped. Two-line
 		// texts move up to TOP_Y.
@@ -590,7 +590,7 @@ public class TutorialScript : MonoBehaviour
 										          TextMain.transform.position.z);
 		TextMain.fontSize = (int)((m_bFullscreenText?FULLSCREEN_SIZE:RIGHT_SIZE)*scale);
 		TextIntro.fontSize = TextMain.fontSize;
-		TextSecondary.text = s2;
+		TextSecondary.text = secondaryText;
 		TextSecondary.color = color;
 		TextSecondary.transform.position = new Vector3(m_bFullscreenText?FULLSCREEN_X:m_bFlipped?LEFT_X:RIGHT_X, 
 		                                               TextSecondary.transform.position.y, 
@@ -655,7 +655,7 @@ public class TutorialScript : MonoBehaviour
 		{
 			// Elastic ease from y 0.5 up by INTRO_Y-DOWN_Y = 0.08.
 			TextIntro.transform.position = new Vector3(TextIntro.transform.position.x, 
-			                                           Util.ElasticEaseOut(m_fAnimationTimer, 0.5f, INTRO_Y - DOWN_Y, INTRO_ANIMATION_DURATION));
+			                                           Util.ElasticEaseOut(m_fAnimationTimer, DOWN_Y, INTRO_Y - DOWN_Y, INTRO_ANIMATION_DURATION));
 
 			// When the rise ends, the old line fades out and the new one fades in.
 			if(m_fAnimationTimer >= INTRO_ANIMATION_DURATION)
@@ -727,7 +727,7 @@ public class TutorialScript : MonoBehaviour
 			if(m_fAnimationTimer >= (INTRO_ANIMATION_DURATION*2.0f) && m_nIntroText < ConstantManager.TUTORIAL_INTRO.Length)
 			{
 				m_fAnimationTimer = 0.0f;
-				string s = ConstantManager.TUTORIAL_INTRO[m_nIntroText];
+				string introKey = ConstantManager.TUTORIAL_INTRO[m_nIntroText];
 				m_nIntroText++;
 
 				if(m_nIntroText == ConstantManager.TUTORIAL_INTRO.Length)
@@ -739,7 +739,7 @@ public class TutorialScript : MonoBehaviour
 				else
 				{
 					// Change text
-					ChangeIntroText(s.L());
+					ChangeIntroText(introKey.L());
 				}
 			}
 			else
