@@ -20,8 +20,8 @@ public class EndGameScreen : BaseMenu
     private int m_nCoinTimer;
     private int m_nBounceTimer;
     private int m_nAnimateTimer;
-    private float m_nLogoPosition;
-    private float m_nTauntPosition = 0.635f;
+    private float m_fLogoPosition;
+    private float m_fTauntPosition = 0.635f;
     private bool m_bAnimatingOut;
 
     public override void Awake()
@@ -79,11 +79,11 @@ public class EndGameScreen : BaseMenu
         // A challenge with index above 5 counts as a late level. Only infinite runs, lost
         // challenges and these late levels may get a promotional popup, and never while another
         // popup is open.
-        bool bIsLast = !bIsInfinite && MainLogic.ChallengeData.Index > 5;
+        bool bIsLateLevel = !bIsInfinite && MainLogic.ChallengeData.Index > 5;
 
         if (!PopupManager.IsShowing())
         {
-            if (bIsInfinite || bChallengeLost || bIsLast)
+            if (bIsInfinite || bChallengeLost || bIsLateLevel)
             {
                 ShowRandomPopup();
             }
@@ -108,14 +108,14 @@ public class EndGameScreen : BaseMenu
         PopupManager.PopupCallback callback = null;
         bool bTheme = false;
 
-        object[] btxtParams = null;
+        object[] arrContent = null;
         switch(nRandom)
         {
             case 1:
                 if (AchievementManager.GetInstance().Get("RATE") <= 0 && bHasConnection)
                 {
                     strTxt = "TXT_POPUP_LIKE_GAME";
-                    btxtParams = new string[] { "LIK", "RAT", "TXT_POPUP_RATE" };
+                    arrContent = new string[] { "LIK", "RAT", "TXT_POPUP_RATE" };
                     strBtn = "RATE";
                     callback = UserManager.Rate;
                     break;
@@ -129,7 +129,7 @@ public class EndGameScreen : BaseMenu
                     && bHasConnection)
                 {
                     strTxt = "TXT_POPUP_LIKE_GAME";
-                    btxtParams = new string[] { "LIK", "SHAR", "TXT_POPUP_SHARE" };
+                    arrContent = new string[] { "LIK", "SHAR", "TXT_POPUP_SHARE" };
                     strBtn = "SHARE";
                     callback = delegate { UserManager.Share(TauntText.text); };
                     break;
@@ -140,7 +140,7 @@ public class EndGameScreen : BaseMenu
                 if (AchievementManager.GetInstance().Get("FB_CONNECT") > 0 && AchievementManager.GetInstance().Get("FB_INVITE") <= 0 && bHasConnection)
                 {
                     strTxt = "TXT_POPUP_LIKE_GAME";
-                    btxtParams = new string[] { "LIK", "INV", "TXT_POPUP_INVITE" };
+                    arrContent = new string[] { "LIK", "INV", "TXT_POPUP_INVITE" };
                     strBtn = "INVITE";
                     callback = FacebookManager.GetInstance().InviteFriends;
                     break;
@@ -151,7 +151,7 @@ public class EndGameScreen : BaseMenu
                 if (AchievementManager.GetInstance().Get("FB_CONNECT") <= 0 && bHasConnection)
                 {
                     strTxt = "TXT_POPUP_LIKE_GAME";
-                    btxtParams = new string[] { "CONL", "CONR", "TXT_POPUP_CONNECT_FACEBOOK" };
+                    arrContent = new string[] { "CONL", "CONR", "TXT_POPUP_CONNECT_FACEBOOK" };
                     strBtn = "CONNECT";
                     callback = FacebookManager.GetInstance().CallFBLogin;
                     break;
@@ -162,7 +162,7 @@ public class EndGameScreen : BaseMenu
                 if (AchievementManager.GetInstance().Get("G+_CONNECT") <= 0 && bHasConnection)
                 {
                     strTxt = "TXT_POPUP_LIKE_GAME";
-                    btxtParams = new string[] { "CONL", "CONR", "TXT_POPUP_CONNECT_GOOGLE" };
+                    arrContent = new string[] { "CONL", "CONR", "TXT_POPUP_CONNECT_GOOGLE" };
                     strBtn = "CONNECT";
                     callback = GoogleManager.GetInstance().Login;
                     break;
@@ -199,7 +199,7 @@ public class EndGameScreen : BaseMenu
                     }
                     bTheme = true;
                     strTxt = "TXT_POPUP_THEMEOFFER";
-                    btxtParams = new object[] { texture, "TXT_POPUP_CHANGE_THEME" };
+                    arrContent = new object[] { texture, "TXT_POPUP_CHANGE_THEME" };
                     strBtn = "YES";
                     callback = delegate { ScreenManager.GetInstance().Go("ThemeCarousel"); };
                 }
@@ -208,7 +208,7 @@ public class EndGameScreen : BaseMenu
 
         if (callback != null)
         {
-            PopupManager.Show(strTxt, btxtParams, new string[] { "NO", strBtn }, new PopupManager.PopupCallback[] { null, callback }, 0, bTheme ? PopupManager.PopupType.BUTTON_IN_TITLE : PopupManager.PopupType.IMAGES_AND_TEXT);
+            PopupManager.Show(strTxt, arrContent, new string[] { "NO", strBtn }, new PopupManager.PopupCallback[] { null, callback }, 0, bTheme ? PopupManager.PopupType.BUTTON_IN_TITLE : PopupManager.PopupType.IMAGES_AND_TEXT);
         }
     }
 
@@ -309,13 +309,13 @@ public class EndGameScreen : BaseMenu
         {
             m_nAnimateTimer --;
             // Animating out uses half the duration and moves up by 0.4 (the taunt by 1). Animating
-            // in falls by the same amounts into place. m_nLogoPosition is never assigned here, so
+            // in falls by the same amounts into place. m_fLogoPosition is never assigned here, so
             // the score container is animated relative to 0.
-            float fPosition = m_bAnimatingOut ? Util.BounceEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_nLogoPosition, 0.4f, ANIMATION_DURATION * 0.5f) :
-                                       Util.BounceEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_nLogoPosition + 0.4f, -0.4f, ANIMATION_DURATION);
+            float fPosition = m_bAnimatingOut ? Util.BounceEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_fLogoPosition, 0.4f, ANIMATION_DURATION * 0.5f) :
+                                       Util.BounceEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_fLogoPosition + 0.4f, -0.4f, ANIMATION_DURATION);
             ScoreContainer.transform.position = new Vector3(ScoreContainer.transform.position.x, fPosition, ScoreContainer.transform.position.z);
-            fPosition = m_bAnimatingOut ? Util.ElasticEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_nTauntPosition, 1f, ANIMATION_DURATION * 0.5f) :
-                                       Util.ElasticEaseOut(ANIMATION_DURATION - m_nAnimateTimer, 1f + m_nTauntPosition, -1f, ANIMATION_DURATION);
+            fPosition = m_bAnimatingOut ? Util.ElasticEaseOut(ANIMATION_DURATION - m_nAnimateTimer, m_fTauntPosition, 1f, ANIMATION_DURATION * 0.5f) :
+                                       Util.ElasticEaseOut(ANIMATION_DURATION - m_nAnimateTimer, 1f + m_fTauntPosition, -1f, ANIMATION_DURATION);
             TauntText.transform.position = new Vector3(TauntText.transform.position.x, fPosition, TauntText.transform.position.z);
         }
 		
@@ -325,8 +325,8 @@ public class EndGameScreen : BaseMenu
             // The challenge bounce rises 0.02 over the first 15 frames and falls back over the
             // last 15.
             float fPosition = m_nBounceTimer > BOUNCE_DURATION / 2 ? 
-                              Util.ElasticEaseIn(BOUNCE_DURATION / 2 - (m_nBounceTimer - BOUNCE_DURATION / 2), m_nLogoPosition, 0.02f, BOUNCE_DURATION / 2) :
-                              Util.ElasticEaseOut(BOUNCE_DURATION / 2 - m_nBounceTimer, m_nLogoPosition + 0.02f, -0.02f, BOUNCE_DURATION / 2);
+                              Util.ElasticEaseIn(BOUNCE_DURATION / 2 - (m_nBounceTimer - BOUNCE_DURATION / 2), m_fLogoPosition, 0.02f, BOUNCE_DURATION / 2) :
+                              Util.ElasticEaseOut(BOUNCE_DURATION / 2 - m_nBounceTimer, m_fLogoPosition + 0.02f, -0.02f, BOUNCE_DURATION / 2);
             ScoreContainer.transform.position = new Vector3(ScoreContainer.transform.position.x, fPosition, ScoreContainer.transform.position.z);
         }
 		

@@ -68,8 +68,7 @@ public class OverlayManager : MonoBehaviour {
 	}
 
 	public bool IsVisible(string name) {
-		BaseOverlay overlay = m_arrOverlayInstances[name];
-		return overlay.IsVisible();
+		return m_arrOverlayInstances[name].IsVisible();
 	}
 
 	public void ScreenResized() {

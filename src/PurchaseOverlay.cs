@@ -31,8 +31,8 @@ public class PurchaseOverlay : BaseOverlay {
 	private float[] m_arrInitialOffsets;
 
 	private bool m_bTutorialMode = true;
-	private float m_nFontSize;
-	private float m_nPadding;
+	private float m_fFontSize;
+	private float m_fPadding;
 
 	private Color m_backgroundColor;
 
@@ -60,13 +60,13 @@ public class PurchaseOverlay : BaseOverlay {
 	/// 10 px, the font is 60 px and the back button is 100x80.
 	/// </summary>
 	public override void ScreenResized(){
-		m_nFontSize = Screen.height * 0.06f;
-		m_nPadding = Screen.height * 0.01f;
+		m_fFontSize = Screen.height * 0.06f;
+		m_fPadding = Screen.height * 0.01f;
 		
 		topBarRect  	= new Persistent<Rect>( new Rect(0.0f, 0.0f, Screen.width * 0.73f, Screen.width * 0.16f) );
 		
-		backRect    	= new Persistent<Rect>( new Rect(m_nPadding, m_nPadding,    						  10.0f * m_nPadding, 8.0f * m_nPadding ) );
-		addCoinsRect	= new Persistent<Rect>( new Rect(Screen.width - 26.0f * m_nPadding, m_nPadding, 25.0f * m_nPadding, 8.0f * m_nPadding ) );
+		backRect    	= new Persistent<Rect>( new Rect(m_fPadding, m_fPadding,    						  10.0f * m_fPadding, 8.0f * m_fPadding ) );
+		addCoinsRect	= new Persistent<Rect>( new Rect(Screen.width - 26.0f * m_fPadding, m_fPadding, 25.0f * m_fPadding, 8.0f * m_fPadding ) );
 		
 		coinRect    	= new Persistent<Rect>( new Rect(Screen.width * 0.80f, 2.0f, Screen.width * 0.17f, Screen.height * 0.045f ) );
 		coinIconRect	= new Persistent<Rect>( new Rect(coinRect.Value.x - Screen.width * 0.07f, 2.0f, Screen.width * 0.055f, Screen.height * 0.045f ) );
@@ -74,12 +74,12 @@ public class PurchaseOverlay : BaseOverlay {
 		// Sits under the coin button. It starts 55% of the way down that button and is 20% of its
 		// height, so the "more coins" caption lines up below the balance.
 		moreRect	= new Persistent<Rect>(	new Rect(addCoinsRect.Value.x, 
-													 m_nPadding + addCoinsRect.Value.size.y * 0.55f, 
+													 m_fPadding + addCoinsRect.Value.size.y * 0.55f, 
 													 addCoinsRect.Value.width, 
 													 addCoinsRect.Value.height * 0.2f) );
 		// Fills the gap between the back button and the coin button, so the title width shrinks as
 		// the screen narrows.
-		titleRect    	= new Persistent<Rect>( new Rect(m_nPadding + backRect.Value.width, m_nPadding, addCoinsRect.Value.x - backRect.Value.xMax, 8.0f * m_nPadding ) );
+		titleRect    	= new Persistent<Rect>( new Rect(m_fPadding + backRect.Value.width, m_fPadding, addCoinsRect.Value.x - backRect.Value.xMax, 8.0f * m_fPadding ) );
 
 		// This array and m_arrInitialOffsets must stay in the same order. UpdateAnimation pairs
 		// each rect with its resting y by index.
@@ -92,16 +92,16 @@ public class PurchaseOverlay : BaseOverlay {
 		// These GUIStyles come from the shared skin and are changed in place, so any other user of
 		// these styles sees the new font size and padding.
 		m_topStyle = GuiSkin.GetStyle("TopBar");
-		m_topStyle.fontSize = (int)m_nFontSize;
+		m_topStyle.fontSize = (int)m_fFontSize;
 		
 		m_titleStyle = GuiSkin.GetStyle("Title");
 		
 		m_addCoinsStyle = GuiSkin.GetStyle( "AddCoins" );
-		m_addCoinsStyle.fontSize = (int)( m_nFontSize * 0.5f );
-		m_addCoinsStyle.padding.top = (int)m_nPadding;
-		m_addCoinsStyle.padding.bottom = (int)( m_nPadding * 4.15f );
-		m_addCoinsStyle.padding.left = (int)m_nPadding;
-		m_addCoinsStyle.padding.right = (int)m_nPadding;
+		m_addCoinsStyle.fontSize = (int)( m_fFontSize * 0.5f );
+		m_addCoinsStyle.padding.top = (int)m_fPadding;
+		m_addCoinsStyle.padding.bottom = (int)( m_fPadding * 4.15f );
+		m_addCoinsStyle.padding.left = (int)m_fPadding;
+		m_addCoinsStyle.padding.right = (int)m_fPadding;
 		m_addCoinsStyle.alignment = TextAnchor.UpperCenter;
 
 		// Hidden position is 20% of the screen height above the top edge.
@@ -129,8 +129,8 @@ public class PurchaseOverlay : BaseOverlay {
 		
 		// Long titles shrink in proportion to their length. With a threshold of 5, a 10-character
 		// title gets half the base font size.
-		if( m_strTitle.Length > s_nTitleLengthThreshold ){ m_titleStyle.fontSize = (int)(m_nFontSize * s_nTitleLengthThreshold / m_strTitle.Length); }
-		else						  					 { m_titleStyle.fontSize = (int)m_nFontSize; }
+		if( m_strTitle.Length > s_nTitleLengthThreshold ){ m_titleStyle.fontSize = (int)(m_fFontSize * s_nTitleLengthThreshold / m_strTitle.Length); }
+		else						  					 { m_titleStyle.fontSize = (int)m_fFontSize; }
 
 		GUI.color = ConstantManager.COLORS[0];
 		GUI.Label( titleRect.Value, m_strTitle, m_titleStyle );
@@ -160,11 +160,11 @@ public class PurchaseOverlay : BaseOverlay {
 			// Font size peaks halfway through the 50-frame highlight. At frame 25 the percentage
 			// is 0.25, so the font is 1.25 times the normal coin font. It is back to 1.0 at both
 			// ends.
-			float percentage = m_nHighlightTimer / ((float)50);
+			float percentage = m_nHighlightTimer / 50.0f;
 			percentage = (0.5f - Mathf.Abs(percentage - 0.5f)) * 0.5f;
-			m_addCoinsStyle.fontSize = (int)( m_nFontSize * 0.5f * (1 + percentage) );
+			m_addCoinsStyle.fontSize = (int)( m_fFontSize * 0.5f * (1 + percentage) );
 		} else {
-			m_addCoinsStyle.fontSize = (int)( m_nFontSize * 0.5f );
+			m_addCoinsStyle.fontSize = (int)( m_fFontSize * 0.5f );
 		}
 
 		if( GUI.Button( addCoinsRect.Value, new GUIContent( UserManager.GetCoins().ToString(), m_addCoinsTexture ), m_addCoinsStyle ) ){
@@ -173,7 +173,7 @@ public class PurchaseOverlay : BaseOverlay {
 
 		// The title style is shared, so its font size is overwritten here for the caption. The top
 		// of the next OnGUI sets it again before the title is drawn.
-		m_titleStyle.fontSize = (int)( m_nFontSize * 0.4f ); 
+		m_titleStyle.fontSize = (int)( m_fFontSize * 0.4f ); 
 		GUI.color = new Color( 1.0f, 1.0f, 1.0f, 0.5f );
 		GUI.Label( moreRect.Value, new GUIContent( "TXT_OVERLAY_MORECOINS".L(), m_moreCoinsTexture ), m_titleStyle );
 		
@@ -190,7 +190,7 @@ public class PurchaseOverlay : BaseOverlay {
 
 			if( UserManager.GameState == MainLogic.GameState.MultiPlayer ){
 
-				PopupManager.PopupCallback callback1 = delegate(){
+				PopupManager.PopupCallback leaveCallback = delegate(){
 					ScreenManager.GetInstance().Go("OnlineScreen");
 				};
 				
@@ -198,20 +198,20 @@ public class PurchaseOverlay : BaseOverlay {
 				// popup and keeps the match running.
 				PopupManager.Show(	"TXT_TITLE_MULTIPLAYER_PAUSED", new string[]{ "FORFL", "FORFR", "TXT_MULTIPLAYER_WARNING" }, 
 									new String[]{ "TXT_MENU_LEAVE", "TXT_MENU_STAY" }, 
-									new PopupManager.PopupCallback[]{ callback1 }, 1,
+									new PopupManager.PopupCallback[]{ leaveCallback }, 1,
 									PopupManager.PopupType.IMAGES_AND_TEXT);
 
 			} else {
-				PopupManager.PopupCallback callback1 = delegate(){
+				PopupManager.PopupCallback challengeCallback = delegate(){
 					ScreenManager.GetInstance().Go( "ChallengeCarousel" );
 				};
 				
-				PopupManager.PopupCallback callback2 = ScreenManager.GetInstance().GoBack;
+				PopupManager.PopupCallback backCallback = ScreenManager.GetInstance().GoBack;
 
 				PopupManager.Show(	m_bTutorialMode ? "TXT_TITLE_TUTORIAL_PAUSED" : "TXT_TITLE_POPUP_PAUSED", 
 									new string[]{ "PAUSL", "PAUSR", m_bTutorialMode ? "TXT_POPUP_TUTORIAL_ZZZ" : "TXT_POPUP_ZZZ" }, 
 									new String[]{ challenge ? "CHALLENGE_MENU" : "MAIN_MENU", m_bTutorialMode ? "TXT_MENU_STAY" : "TXT_POPUP_RESUME" }, 
-									new PopupManager.PopupCallback[]{ challenge ? callback1 : callback2, null }, 1,
+									new PopupManager.PopupCallback[]{ challenge ? challengeCallback : backCallback, null }, 1,
 									PopupManager.PopupType.IMAGES_AND_TEXT);
 			}
 
@@ -282,9 +282,9 @@ public class PurchaseOverlay : BaseOverlay {
 				m_strTitle = m_strNextTitle;
 			}
 
-			bool fIn = m_nChangeTitleTimer > 30;
+			bool firstHalf = m_nChangeTitleTimer > 30;
 			
-			float xPosition = fIn ? Util.BackEaseIn( m_nChangeTitleTimer - 30.0f, Screen.width * 0.6f, -Screen.width * 0.2f, 30.0f ) 
+			float xPosition = firstHalf ? Util.BackEaseIn( m_nChangeTitleTimer - 30.0f, Screen.width * 0.6f, -Screen.width * 0.2f, 30.0f ) 
 								  : Util.BackEaseOut( m_nChangeTitleTimer, Screen.width * 0.2f, Screen.width * 0.2f, 30.0f );
 			titleRect.Value = new Rect( xPosition, titleRect.Value.y, titleRect.Value.width, titleRect.Value.height );
 

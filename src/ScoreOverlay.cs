@@ -109,8 +109,8 @@ public class ScoreOverlay : BaseOverlay {
 
 		// The tracked score moves one point toward the target each time the current animation
 		// ends. A jump of 5 points takes 5 animation cycles, not one.
-		bool havecha = IncrementScoreElastic();
-		if( ! havecha && m_nUpdatedScore != m_nTrackingScore ){
+		bool animating = IncrementScoreElastic();
+		if( ! animating && m_nUpdatedScore != m_nTrackingScore ){
 			m_nTrackingScore += (int) Mathf.Sign( m_nUpdatedScore - m_nTrackingScore );
 			m_bInitIncrement = true;
 		}

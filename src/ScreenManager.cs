@@ -199,11 +199,11 @@ public class ScreenManager : MonoBehaviour {
 		LoadLevel(lastName);
 	}
 	
-	void LoadLevel( string lastName )
+	void LoadLevel( string levelName )
 	{
-		DebugManager.Print( "ScreenManager::LoadLevel() " + lastName);
-		m_strLevelToLoad = lastName;
-		Application.LoadLevel(lastName);
+		DebugManager.Print( "ScreenManager::LoadLevel() " + levelName);
+		m_strLevelToLoad = levelName;
+		Application.LoadLevel(levelName);
 	}
 	
 	public void OnLevelWasLoaded(int level)
