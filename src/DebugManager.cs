@@ -106,13 +106,13 @@ public class DebugManager : MonoBehaviour {
 			// Up to MaxTexts lines are created; after that the oldest line is dropped by shifting
 			// every text up one slot.
 			if (m_nIndex < MaxTexts) {
-				GameObject tmp = new GameObject("Text " + m_nIndex);
-				tmp.transform.parent = gameObject.transform;
-				GUIText tmpText = tmp.AddComponent<GUIText>();
-				tmpText.text = text;
-				tmpText.color = Color.red;
+				GameObject textObject = new GameObject("Text " + m_nIndex);
+				textObject.transform.parent = gameObject.transform;
+				GUIText textComponent = textObject.AddComponent<GUIText>();
+				textComponent.text = text;
+				textComponent.color = Color.red;
 				
-				m_arrTexts.Add(tmpText);
+				m_arrTexts.Add(textComponent);
 				
 				LayoutTexts();
 				m_nIndex++;
@@ -135,15 +135,15 @@ public class DebugManager : MonoBehaviour {
 			if (m_arrStaticTexts.ContainsKey(label)) {
 				m_arrStaticTexts[label].text = text;
 			} else {
-				GameObject tmp = new GameObject("Static " + m_nIndex);
-				tmp.transform.parent = gameObject.transform;
-				GUIText tmpText = tmp.AddComponent<GUIText>();
-				tmpText.text = text;
-				tmpText.color = Color.red;
+				GameObject textObject = new GameObject("Static " + m_nIndex);
+				textObject.transform.parent = gameObject.transform;
+				GUIText textComponent = textObject.AddComponent<GUIText>();
+				textComponent.text = text;
+				textComponent.color = Color.red;
 				
 				// Static texts stack downward in creation order and are never moved after that.
-				tmpText.transform.position = DebugManager.ORIGINAL_POSITION - (DebugManager.TEXT_OFFSET * m_arrStaticTexts.Count);
-				m_arrStaticTexts.Add(label, tmpText);
+				textComponent.transform.position = DebugManager.ORIGINAL_POSITION - (DebugManager.TEXT_OFFSET * m_arrStaticTexts.Count);
+				m_arrStaticTexts.Add(label, textComponent);
 				
 				LayoutTexts();
 			}

@@ -46,7 +46,7 @@ public class PurchaseManager : MonoBehaviour
     public Texture2D s_texMediumCoin;
     public Texture2D s_texLargeCoin;
     
-    private Texture2D[] s_arrCoinTextures;
+    private Texture2D[] m_arrCoinTextures;
     private Dictionary<string, PurchaseOffer> m_arrOffers;
     
     
@@ -62,7 +62,7 @@ public class PurchaseManager : MonoBehaviour
             DestroyImmediate( this );
         }
 
-        s_arrCoinTextures = new Texture2D[] { s_texSmallCoin, s_texMediumCoin, s_texLargeCoin };
+        m_arrCoinTextures = new Texture2D[] { s_texSmallCoin, s_texMediumCoin, s_texLargeCoin };
     }
 
     private void Start() {
@@ -186,7 +186,7 @@ public class PurchaseManager : MonoBehaviour
     }
 
     public Texture2D GetCoinTexture(CoinSize size) {
-        return s_arrCoinTextures[(int)size];
+        return m_arrCoinTextures[(int)size];
     }
 
     public class PurchaseOffer {

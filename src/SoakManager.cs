@@ -267,8 +267,7 @@ public class SoakManager : MonoBehaviour
 		// Usage: swipe <both|left|right> <frames or scene> <interval frames>; an unknown direction
 		// keeps the previous one.
 		WaitFor (swipeParam [2]);
-		int interval = int.Parse (swipeParam [3]);
-		m_nSwipeInterval = interval;
+		m_nSwipeInterval = int.Parse (swipeParam [3]);
 	}
 	
 	private void WaitFor(string what)

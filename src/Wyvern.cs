@@ -188,15 +188,15 @@ public class Wyvern : MonoBehaviour
         // A "platform" element sets the build for the "var" siblings that follow it. An
         // unrecognised name leaves the previous build in place, and the setting carries over into
         // later scenarios.
-        foreach (XmlNode platformNode in scenarioNode.ChildNodes)
+        foreach (XmlNode childNode in scenarioNode.ChildNodes)
         {
-            if (platformNode.Name == "var")
+            if (childNode.Name == "var")
             {
-                ProcessVariable(platformNode);
+                ProcessVariable(childNode);
             }
-            else if (platformNode.Name == "platform")
+            else if (childNode.Name == "platform")
             {
-                string platformType = platformNode.Attributes["NAME"].Value;
+                string platformType = childNode.Attributes["NAME"].Value;
 
                 try
                 {                
