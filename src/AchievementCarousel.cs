@@ -57,14 +57,14 @@ public class AchievementCarousel : BaseCarousel
 	private void InitAchievements()
 	{
 		AchievementManager.Achievement[] achievements = AchievementManager.GetInstance().GetAchievements();
-		List<string> m_l = new List<string>();
+		List<string> incompleteTargets = new List<string>();
 
 		foreach (AchievementManager.Achievement achievement in achievements)
 		{
 			// After an incomplete achievement with a given Target is added, later entries with
 			// that Target are skipped. So for each target, completed ones show until the first
 			// incomplete one.
-			if (m_l.Contains(achievement.Target))
+			if (incompleteTargets.Contains(achievement.Target))
 			{
 				continue;
 			}
@@ -95,7 +95,7 @@ public class AchievementCarousel : BaseCarousel
 			{
 				// Target is recorded even for "GC" entries that were not added, so they still
 				// block later duplicates.
-				m_l.Add(achievement.Target);
+				incompleteTargets.Add(achievement.Target);
 			}
 		}
 	}

@@ -41,11 +41,8 @@ public class AchievementCarouselItem : CarouselItem {
         Title.color = Color.white;
 
         // Cap strings to detect line breaks (cheaper than building a font width/height mapper)
-        var _title = achievement.Name;
-        var _description = achievement.Description;
-
-        Title.text = this.SplitLine(_title, TITLE_LENGTH_THRESHOLD);
-        Description.text = this.SplitLine(_description, DESCRIPTION_LENGTH_THRESHOLD);
+        Title.text = this.SplitLine(achievement.Name, TITLE_LENGTH_THRESHOLD);
+        Description.text = this.SplitLine(achievement.Description, DESCRIPTION_LENGTH_THRESHOLD);
         // A target of 1 shows as plain INCOMPLETE instead of "0 / 1".
         Text.text = achievement.Completed ? "COMPLETE " : achievement.Value == 1 ? "INCOMPLETE" : achievement.Progress + " / " + achievement.Value;
     }

@@ -32,13 +32,13 @@ public class BaseCarousel : BaseScreen
 	
 	protected GameObject AddItem(string name, object data)
 	{
-		GameObject template = Instantiate(ItemTemplate) as GameObject;
+		GameObject item = Instantiate(ItemTemplate) as GameObject;
 		// Cards spawn 5 units apart and Update then pulls them to the 4-unit spacing.
-		template.transform.position = new Vector3(5 * m_arrItems.Count, 0, 0);
-		template.transform.localScale = Vector3.one * 0.8f;
-		template.SendMessage("Init", data);
-		m_arrItems.Add(template);
-		return template;
+		item.transform.position = new Vector3(5 * m_arrItems.Count, 0, 0);
+		item.transform.localScale = Vector3.one * 0.8f;
+		item.SendMessage("Init", data);
+		m_arrItems.Add(item);
+		return item;
 	}
 	
 	public virtual void Update()
@@ -61,8 +61,8 @@ public class BaseCarousel : BaseScreen
 			Vector3 scale = counter == m_nIndex ? Vector3.one * 1f : Vector3.one * 0.8f;
 			go.transform.localScale = Vector3.MoveTowards(go.transform.localScale, scale, AnimationSpeed * 0.1f * (1 + distance));
 
-			CarouselItem m_item = m_arrItems[counter].GetComponent<CarouselItem>();
-			m_item.Selected = counter == m_nIndex ? true : false;
+			CarouselItem item = m_arrItems[counter].GetComponent<CarouselItem>();
+			item.Selected = counter == m_nIndex ? true : false;
 			counter++;
 		}
 	}
@@ -85,8 +85,7 @@ public class BaseCarousel : BaseScreen
 		}
 		foreach (GameObject go in m_arrItems)
 		{
-			CarouselItem m_item = go.GetComponent<CarouselItem>();
-			m_item.PositionChanged();
+			go.GetComponent<CarouselItem>().PositionChanged();
 		}
 
 		if (dir == ScreenManager.SwipeDirection.Left)

@@ -10,11 +10,11 @@ using Facebook.MiniJSON;
 public class BaseMenu : BaseScreen
 {
 	public Texture MenuIcon;
-	private float FontSize;
+	private float m_fFontSize;
 
 	private Rect m_objIconRectangle;
 	private Rect m_objIconAnimRectangle;
-	private float m_nIconWidth;
+	private float m_fIconWidth;
 	private float m_fTime;
 
 	protected List<BaseButton> m_arrButtons;
@@ -56,14 +56,14 @@ public class BaseMenu : BaseScreen
 		
 		m_objAnimStyle = new MenuStyle(Screen.width, Screen.height, MenuStyle.AnimationStyle.Horizontal);
 		
-		FontSize = Screen.height * 0.04f;
+		m_fFontSize = Screen.height * 0.04f;
 
 		m_nItems = 0;
 		m_fTime = 0f;
 
-		m_nIconWidth = Screen.height * 0.3f;
+		m_fIconWidth = Screen.height * 0.3f;
 
-		m_objIconRectangle = m_objIconAnimRectangle = new Rect((Screen.width - m_nIconWidth) * 0.5f, Screen.height * 0.1f, m_nIconWidth, m_nIconWidth);
+		m_objIconRectangle = m_objIconAnimRectangle = new Rect((Screen.width - m_fIconWidth) * 0.5f, Screen.height * 0.1f, m_fIconWidth, m_fIconWidth);
 
 		/* Main Styles */
 		GUISkin defaultSkin = ScreenManager.GetInstance().GetDefaultSkin();
@@ -202,13 +202,13 @@ public class BaseMenu : BaseScreen
 			GUIStyle style;
 			if (button.Mode == BaseButton.ButtonMode.SmallButtonLeft || button.Mode == BaseButton.ButtonMode.SmallButtonRight)
 			{
-				// The cast binds before the division, so a FontSize of 19.2 gives 19 / 2 = 9.
-				m_HorizontalSmallStyle.fontSize = (int) FontSize / 2;
+				// The cast binds before the division, so an m_fFontSize of 19.2 gives 19 / 2 = 9.
+				m_HorizontalSmallStyle.fontSize = (int) m_fFontSize / 2;
 				style = m_HorizontalSmallStyle;
 			}
 			else
 			{
-				m_HorizontalStyle.fontSize = (int) FontSize;
+				m_HorizontalStyle.fontSize = (int) m_fFontSize;
 				style = m_HorizontalStyle;
 			}
 
@@ -239,8 +239,8 @@ public class BaseMenu : BaseScreen
 			m_fTime += Time.deltaTime;
 			m_objIconAnimRectangle = new Rect(m_objIconRectangle.x,
 											  m_bAnimatingIn ? 
-											  Util.BounceEaseOut(m_fTime, -m_nIconWidth, m_objIconRectangle.y + m_nIconWidth, m_fAnimationDuration) : 
-											  Util.EaseInOut(m_fTime, m_objIconRectangle.y, -m_nIconWidth * 2f - m_objIconRectangle.y, m_fAnimationDuration * 0.5f), 
+											  Util.BounceEaseOut(m_fTime, -m_fIconWidth, m_objIconRectangle.y + m_fIconWidth, m_fAnimationDuration) : 
+											  Util.EaseInOut(m_fTime, m_objIconRectangle.y, -m_fIconWidth * 2f - m_objIconRectangle.y, m_fAnimationDuration * 0.5f), 
 											  m_objIconRectangle.width, 
 											  m_objIconRectangle.height);
 

@@ -154,14 +154,12 @@ public class CarouselItem : MonoBehaviour
 		firstHalf = SplitLine(firstHalf, threshold);
 		secondHalf = SplitLine(secondHalf, threshold);
 		
-		string combined = firstHalf.Trim() + "\n" + secondHalf.Trim();
-		
-		return combined;
+		return firstHalf.Trim() + "\n" + secondHalf.Trim();
 	}
 	
-	protected int GetTitleFontSize(string stringArgument)
+	protected int GetTitleFontSize(string title)
 	{
-		return (int)(TITLE_FONT_SIZE * ((float)TITLE_LENGTH_THRESHOLD / (float)stringArgument.Length));
+		return (int)(TITLE_FONT_SIZE * ((float)TITLE_LENGTH_THRESHOLD / title.Length));
 	}
 	
 	private void Shine()
@@ -180,8 +178,8 @@ public class CarouselItem : MonoBehaviour
 		{
 			ButtonShine.transform.position += SHINE_POS_INCREMENT;
 			
-			Color newColor = ButtonShine.GetComponent<SpriteRenderer>().color;
-			ButtonShine.GetComponent<SpriteRenderer>().color = new Color(newColor.r, newColor.g, newColor.b, newColor.a + (ButtonShine.transform.position.x <= Button.transform.position.x ? SHINE_COL_INCREMENT : -SHINE_COL_INCREMENT));
+			Color currentColor = ButtonShine.GetComponent<SpriteRenderer>().color;
+			ButtonShine.GetComponent<SpriteRenderer>().color = new Color(currentColor.r, currentColor.g, currentColor.b, currentColor.a + (ButtonShine.transform.position.x <= Button.transform.position.x ? SHINE_COL_INCREMENT : -SHINE_COL_INCREMENT));
 		}
 	}
 }

@@ -27,11 +27,11 @@ public class ChallengeCarousel : BaseCarousel {
         var challenges = ChallengeManager.GetInstance().GetChallenges().Values;
         // The item order follows the dictionary's value order; m_nIndex takes the selected
         // challenge's Index, not its position in that order.
-        foreach (Challenge cData in challenges) {
-            if (SelectedId == cData.Id) {
-                m_nIndex = cData.Index;
+        foreach (Challenge challenge in challenges) {
+            if (SelectedId == challenge.Id) {
+                m_nIndex = challenge.Index;
             }
-            AddItem(cData.Title, cData);
+            AddItem(challenge.Title, challenge);
         }
         UserManager.NewGame = false;
         UserManager.GameState = MainLogic.GameState.Menu;

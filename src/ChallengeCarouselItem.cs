@@ -32,7 +32,7 @@ public class ChallengeCarouselItem : CarouselItem {
 
     private Challenge m_challengeData;
     private bool m_bDescriptionSelect = true;
-    private float m_nAlpha = 1.00f;
+    private float m_fAlpha = 1.00f;
     private int m_nCounter = PAUSE_DURATION;
 
     private static int PAUSE_DURATION = 100;
@@ -124,13 +124,13 @@ public class ChallengeCarouselItem : CarouselItem {
             LockIcon.SetActive(false);
             if (challenge.Completed) {
                 Background.GetComponent<SpriteRenderer>().color = ThemeManager.GetInstance().Colors[0];
-                var btnColor = Button.GetComponent<SpriteRenderer>();
-                Ribbon.GetComponent<SpriteRenderer>().color = btnColor.color = ThemeManager.GetInstance().AlternativeColors[4];
+                var buttonRenderer = Button.GetComponent<SpriteRenderer>();
+                Ribbon.GetComponent<SpriteRenderer>().color = buttonRenderer.color = ThemeManager.GetInstance().AlternativeColors[4];
                 this.Ribbon.GetComponent<SpriteRenderer>().enabled = true;
                 RibbonText.text = "TXT_COMPLETED".L();
             } else {
-                var btnColor = Button.GetComponent<SpriteRenderer>();
-                Ribbon.GetComponent<SpriteRenderer>().color = btnColor.color = ThemeManager.GetInstance().AlternativeColors[4];
+                var buttonRenderer = Button.GetComponent<SpriteRenderer>();
+                Ribbon.GetComponent<SpriteRenderer>().color = buttonRenderer.color = ThemeManager.GetInstance().AlternativeColors[4];
             }
             RewardText.gameObject.SetActive(true);
             RewardCoinsText.gameObject.SetActive(true);
@@ -143,12 +143,12 @@ public class ChallengeCarouselItem : CarouselItem {
                     OfferIcon.GetComponent<SpriteRenderer>().sprite = Sprite.Create(challenge.Image, new Rect(0, 0, challenge.Image.width, challenge.Image.height), 0.5f * Vector2.one);
         }
         else {
-            var btnColor = Button.GetComponent<SpriteRenderer>();
+            var buttonRenderer = Button.GetComponent<SpriteRenderer>();
             LockRibbon2.GetComponent<SpriteRenderer>().color =
             LockRibbon1.GetComponent<SpriteRenderer>().color =
             LockIcon.GetComponent<SpriteRenderer>().color =
             Ribbon.GetComponent<SpriteRenderer>().color =
-            btnColor.color = ThemeManager.GetInstance().AlternativeColors[3];
+            buttonRenderer.color = ThemeManager.GetInstance().AlternativeColors[3];
         }
 
         // Same object as the challenge above, read back from m_objData which base.Init presumably
@@ -200,29 +200,28 @@ public class ChallengeCarouselItem : CarouselItem {
 
         if (m_bDescriptionSelect)
         {
-            m_nAlpha -= 0.05f;
-            if (m_nAlpha < 0.05f)
+            m_fAlpha -= 0.05f;
+            if (m_fAlpha < 0.05f)
             {
-                m_nAlpha = 0.0f;
+                m_fAlpha = 0.0f;
                 m_nCounter = PAUSE_DURATION;
                 m_bDescriptionSelect = !m_bDescriptionSelect;
             }
         }
         else
         {
-            m_nAlpha += 0.05f;
-            if (m_nAlpha > 0.95f)
+            m_fAlpha += 0.05f;
+            if (m_fAlpha > 0.95f)
             {
-                m_nAlpha = 1.0f;
+                m_fAlpha = 1.0f;
                 m_nCounter = PAUSE_DURATION;
                 m_bDescriptionSelect = !m_bDescriptionSelect;
             }
         }
 
         // On old devices alpha snaps to 0 or 1 to avoid partial transparency.
-        Description.color = new Color(1.00f, 1.00f, 1.00f, OLD_DEVICE ? Mathf.RoundToInt(m_nAlpha) : m_nAlpha);
-        TextMesh otherMesh = CirclesNumber;
-        Color ctCol = new Color(1.00f, 1.00f, 1.00f, OLD_DEVICE ? Mathf.RoundToInt(1.00f - m_nAlpha) : 1.0f - m_nAlpha);
+        Description.color = new Color(1.00f, 1.00f, 1.00f, OLD_DEVICE ? Mathf.RoundToInt(m_fAlpha) : m_fAlpha);
+        Color attributesColor = new Color(1.00f, 1.00f, 1.00f, OLD_DEVICE ? Mathf.RoundToInt(1.00f - m_fAlpha) : 1.0f - m_fAlpha);
         RewardCoinIcon.GetComponent<SpriteRenderer>().color =
            Difficulty.GetComponent<SpriteRenderer>().color =
            StopWatch.GetComponent<SpriteRenderer>().color =
@@ -231,7 +230,7 @@ public class ChallengeCarouselItem : CarouselItem {
            RewardText.color =
            DifficultyText.color =
            SecondsNumber.color =
-           otherMesh.color = ctCol;
+           CirclesNumber.color = attributesColor;
 
 
     

@@ -14,7 +14,7 @@ public class CoinCarousel : BaseCarousel {
     public void Start() {
         // The connection is checked once, so a change while the screen is open does not affect the
         // list.
-        bool wifi = Util.HasConnection();
+        bool connected = Util.HasConnection();
         foreach (PurchaseManager.PurchaseOffer offer in PurchaseManager.GetInstance().GetOffers()) {
             // IAP purchase offers are never shown in this carousel.
             if (offer.PurchaseType == PurchaseManager.PurchaseType.IAP_PURCHASE)
@@ -26,7 +26,7 @@ public class CoinCarousel : BaseCarousel {
             // Invites need a completed Facebook connect and a connection; connect is hidden once
             // it is done, so only one of the two shows.
             if (offer.PurchaseType == PurchaseManager.PurchaseType.FACEBOOK_INVITE &&
-                (AchievementManager.GetInstance().Get("FB_CONNECT") == 0 || !wifi))
+                (AchievementManager.GetInstance().Get("FB_CONNECT") == 0 || !connected))
                 continue;
             if (offer.PurchaseType == PurchaseManager.PurchaseType.FACEBOOK_CONNECT &&
                 AchievementManager.GetInstance().Get("FB_CONNECT") > 0)

@@ -41,17 +41,17 @@ public class CoinCarouselItem : CarouselItem {
 
         switch (m_offer.PurchaseType) {
             case PurchaseManager.PurchaseType.FACEBOOK_CONNECT:
-                var btnColor = Button.GetComponent<SpriteRenderer>();
+                var buttonRenderer = Button.GetComponent<SpriteRenderer>();
                 var ribbonColor = new Color(0.10f, 0.30f, 0.80f, 1.00f);
-                this.Ribbon.GetComponent<SpriteRenderer>().color = btnColor.color = ribbonColor;
+                this.Ribbon.GetComponent<SpriteRenderer>().color = buttonRenderer.color = ribbonColor;
                 // Brings the button icon 4 units forward in z for Facebook offers.
                 this.ButtonIcon.transform.localPosition += new Vector3(0, 0, -4.0f);
                 OfferIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("purchase/connect");
                 break;
             case PurchaseManager.PurchaseType.FACEBOOK_INVITE:
-                btnColor = Button.GetComponent<SpriteRenderer>();
+                buttonRenderer = Button.GetComponent<SpriteRenderer>();
                 ribbonColor = new Color(0.10f, 0.30f, 0.80f, 1.00f);
-                this.Ribbon.GetComponent<SpriteRenderer>().color = btnColor.color = ribbonColor;
+                this.Ribbon.GetComponent<SpriteRenderer>().color = buttonRenderer.color = ribbonColor;
                 this.ButtonIcon.transform.localPosition += new Vector3(0, 0, -4.0f);
                 OfferIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("purchase/invite");
                 hasCoins = false;
@@ -60,9 +60,9 @@ public class CoinCarouselItem : CarouselItem {
             case PurchaseManager.PurchaseType.VIDEO_ADCOLONY:
                 // AdColony is configured on each Init with the offer Id as the zone.
                 AdColony.Configure("2.0", "ADCOLONY_APP_ID", m_offer.Id);
-                btnColor = Button.GetComponent<SpriteRenderer>();
+                buttonRenderer = Button.GetComponent<SpriteRenderer>();
                 ribbonColor = new Color(0.30f, 0.70f, 0.80f, 1.00f);
-                this.Ribbon.GetComponent<SpriteRenderer>().color = btnColor.color = ribbonColor;
+                this.Ribbon.GetComponent<SpriteRenderer>().color = buttonRenderer.color = ribbonColor;
                 OfferIcon.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("purchase/video");
                 break;
             case PurchaseManager.PurchaseType.COIN_PURCHASE:

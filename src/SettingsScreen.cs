@@ -5,17 +5,17 @@ public class SettingsScreen : BaseMenu {
 	private GUIStyle 							m_labelStyle;
 	private Rect 								m_userLabelRect; 
 	private Rect 								m_userRect; 
-	private Rect 								m_langLabelRect;
-	private Rect 								m_langRect;
-	private string 								m_strLanguage;
+	private Rect 								m_timeLabelRect;
+	private Rect 								m_timeRect;
+	private string 								m_strPlayTime;
 	private string 								m_strUserId;
 	private string 								m_strId;
 	private string 								m_strTime;
-	private float 								m_nTime;
+	private float 								m_fTime;
 	private Rect 								m_labelIdRect;
 	private Rect 								m_dataIdRect;
-	private Rect 								m_labelLangRect;
-	private Rect 								m_dataLangRect;
+	private Rect 								m_labelTimeRect;
+	private Rect 								m_dataTimeRect;
 	private bool 								m_bAnimateOut;
 	private int 								m_nAnimationDuration 	= 2;
 
@@ -25,7 +25,7 @@ public class SettingsScreen : BaseMenu {
 	/*******************************************************/
 
 	public void Awake() {
-		m_nTime				= 0;
+		m_fTime				= 0;
 		m_strLabel 			= "TXT_MENU_SETTINGS".L();
 
 		base.Awake();
@@ -40,11 +40,11 @@ public class SettingsScreen : BaseMenu {
 		// are the resting places the animated rects ease to and from.
 		m_userLabelRect 		= new Rect(Screen.width * 0.15f, Screen.height * 0.7f, Screen.width * 0.3f, Screen.height * 0.1f);
 		m_userRect 				= new Rect(Screen.width * 0.15f, Screen.height * 0.74f, Screen.width * 0.3f, Screen.height * 0.1f);
-		m_langLabelRect 		= new Rect(Screen.width * 0.15f, Screen.height * 0.8f, Screen.width * 0.35f, Screen.height * 0.1f);
-		m_langRect 				= new Rect(Screen.width * 0.15f, Screen.height * 0.84f, Screen.width * 0.3f, Screen.height * 0.1f);
+		m_timeLabelRect 		= new Rect(Screen.width * 0.15f, Screen.height * 0.8f, Screen.width * 0.35f, Screen.height * 0.1f);
+		m_timeRect 				= new Rect(Screen.width * 0.15f, Screen.height * 0.84f, Screen.width * 0.3f, Screen.height * 0.1f);
 
 		// This field holds the formatted total play time, drawn under the time label in OnGUI.
-		m_strLanguage 			= Util.ToTimeInterval(DebugManager.TotalTimeInSeconds); 
+		m_strPlayTime 			= Util.ToTimeInterval(DebugManager.TotalTimeInSeconds); 
 		// Falls back to "N/A" when no id has been stored.
 		m_strUserId 			= PlayerPrefs.GetString("UNIQUE_ID", "N/A"); 
 
@@ -54,9 +54,9 @@ public class SettingsScreen : BaseMenu {
 		// calls and keep that order.
 		HighlightButton();
 
-		var manager				= ScreenManager.GetInstance().GetDefaultSkin();
-		m_dataStyle 			= manager.FindStyle("SettingsData");
-		m_labelStyle 			= manager.FindStyle("SettingsLabel");
+		var skin				= ScreenManager.GetInstance().GetDefaultSkin();
+		m_dataStyle 			= skin.FindStyle("SettingsData");
+		m_labelStyle 			= skin.FindStyle("SettingsLabel");
 
 		// FindStyle hands back the skin's own style object, so these sizes change it for every
 		// user of the default skin.
@@ -99,29 +99,29 @@ public class SettingsScreen : BaseMenu {
 	/*******************************************************/
 
 	override public void Update() {
-		// While m_nTime is under m_nAnimationDuration (2 s) the rects are recomputed; afterwards
+		// While m_fTime is under m_nAnimationDuration (2 s) the rects are recomputed; afterwards
 		// they keep their last eased values.
-		m_nTime 			+= Time.deltaTime;
+		m_fTime 			+= Time.deltaTime;
 
-		if(m_nTime < m_nAnimationDuration) {
+		if(m_fTime < m_nAnimationDuration) {
 			// Animating in, the start -Screen.width plus the change x + Screen.width sum to the
 			// resting x; at width 800 and x 120 that is -800 plus 920.
-			m_labelIdRect 	= new Rect(Util.ElasticEaseOut(m_nTime, m_bAnimateOut ? m_userLabelRect.x : -Screen.width, m_bAnimateOut ? Screen.width : 
+			m_labelIdRect 	= new Rect(Util.ElasticEaseOut(m_fTime, m_bAnimateOut ? m_userLabelRect.x : -Screen.width, m_bAnimateOut ? Screen.width : 
 				m_userLabelRect.x + Screen.width, m_nAnimationDuration), m_userLabelRect.y, m_userLabelRect.width, m_userLabelRect.height);
-			m_dataIdRect 	= new Rect(Util.ElasticEaseOut(m_nTime, m_bAnimateOut ? m_userRect.x : -Screen.width, m_bAnimateOut ? Screen.width : 
+			m_dataIdRect 	= new Rect(Util.ElasticEaseOut(m_fTime, m_bAnimateOut ? m_userRect.x : -Screen.width, m_bAnimateOut ? Screen.width : 
 				m_userRect.x + Screen.width, m_nAnimationDuration), m_userRect.y, m_userRect.width, m_userRect.height);
 
 			// The time rows take their start and change from the opposite side to the id rows.
-			m_labelLangRect 	= new Rect(
-				Util.ElasticEaseOut(m_nTime, m_bAnimateOut ? 
-					m_langLabelRect.x : 
-					m_langLabelRect.x + Screen.width, m_bAnimateOut ? 
-				    m_langLabelRect.x + Screen.width : -Screen.width, m_nAnimationDuration), m_langLabelRect.y, m_langLabelRect.width, m_langLabelRect.height);
-			m_dataLangRect 		= new Rect(
-				Util.ElasticEaseOut(m_nTime, m_bAnimateOut ? 
-					m_langRect.x : 
-					m_langRect.x + Screen.width, m_bAnimateOut ? 
-				    m_langRect.x + Screen.width : -Screen.width, m_nAnimationDuration), m_langRect.y, m_langRect.width, m_langRect.height);
+			m_labelTimeRect 	= new Rect(
+				Util.ElasticEaseOut(m_fTime, m_bAnimateOut ? 
+					m_timeLabelRect.x : 
+					m_timeLabelRect.x + Screen.width, m_bAnimateOut ? 
+				    m_timeLabelRect.x + Screen.width : -Screen.width, m_nAnimationDuration), m_timeLabelRect.y, m_timeLabelRect.width, m_timeLabelRect.height);
+			m_dataTimeRect 		= new Rect(
+				Util.ElasticEaseOut(m_fTime, m_bAnimateOut ? 
+					m_timeRect.x : 
+					m_timeRect.x + Screen.width, m_bAnimateOut ? 
+				    m_timeRect.x + Screen.width : -Screen.width, m_nAnimationDuration), m_timeRect.y, m_timeRect.width, m_timeRect.height);
 		}
 
 		base.Update();
@@ -130,7 +130,7 @@ public class SettingsScreen : BaseMenu {
 	override public void AnimateOut(ButtonCallback cbAnimateOut) {
 		// Resetting the timer replays the ease, now in the outward direction.
 		m_bAnimateOut 		= true; 
-		m_nTime 			= 0;
+		m_fTime 			= 0;
 		base.AnimateOut(cbAnimateOut);
 	}
 
@@ -148,7 +148,7 @@ public class SettingsScreen : BaseMenu {
 
 		GUI.Label(m_labelIdRect, m_strId, m_labelStyle);
 		GUI.Label(m_dataIdRect, m_strUserId, m_dataStyle);
-		GUI.Label(m_labelLangRect, m_strTime, m_labelStyle);
-		GUI.Label(m_dataLangRect, m_strLanguage, m_dataStyle);
+		GUI.Label(m_labelTimeRect, m_strTime, m_labelStyle);
+		GUI.Label(m_dataTimeRect, m_strPlayTime, m_dataStyle);
 	}
 }
