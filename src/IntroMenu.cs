@@ -19,7 +19,7 @@ public class IntroMenu : BaseScreen {
         UserManager.ColorblindMode = PlayerPrefs.GetInt("COLORBLIND", 0) == 1;
         
         UserManager.PublishUser(this, PlayerPrefs.GetString("ONLINE_NAME", "SwipeyPlayer"), string.Empty);
-        Spinner.Init("TXT_INTRO_", 20);
+        Spinner.Init("TXT_INTRO_", ConstantManager.INTRO_TEXT_NO);
 
         AdBuddizBinding.SetAndroidPublisherKey ("YOUR_ADBUDDIZ_PUBLISHER_KEY");
         AdBuddizBinding.CacheAds ();
@@ -87,9 +87,7 @@ public class IntroMenu : BaseScreen {
 
     private void SetMainVariables()
     {
-        Wyvern wyvInst = Wyvern.GetInstance();
-
-        wyvInst.SetStatics(typeof(ConstantManager));
+        Wyvern.GetInstance().SetStatics(typeof(ConstantManager));
     }
 
     private string GenerateRequest(string path)

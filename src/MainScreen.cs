@@ -17,15 +17,15 @@ public class MainScreen : BaseMenu {
 		m_fLogoTimer = 0;
 		UserManager.NewGame = false;
 
-		// Despite its name, this is true when the user is not authenticated, and it is passed to
+		// This is true when the user is not authenticated, and it is passed to
 		// the scores and achievements buttons.
-		bool logged = !Social.localUser.authenticated;
+		bool loggedOut = !Social.localUser.authenticated;
 		AddButton(0, BaseMenu.BaseButton.ButtonMode.BigButton, "TXT_MENU_CHALLENGE", "buttons/button_just_play", Challenge);
 		AddButton(1, BaseMenu.BaseButton.ButtonMode.NormalButton, "TXT_MENU_JUSTPLAY", "buttons/button_challenge", JustPlay);
 		AddButton(2, BaseMenu.BaseButton.ButtonMode.SmallButtonLeft, "TXT_MENU_ONLINE", "buttons/button_online_challenge", "OnlineScreen");
 		AddButton(2, BaseMenu.BaseButton.ButtonMode.SmallButtonRight, "TXT_MENU_EXTRAS", "buttons/button_extras", "PurchaseScreen");
-		AddButton(3, BaseMenu.BaseButton.ButtonMode.SmallButtonLeft, "TXT_MENU_SCORES", "buttons/button_score", UserManager.LeaderboardScreenCallback, logged);
-		AddButton(3, BaseMenu.BaseButton.ButtonMode.SmallButtonRight, "TXT_MENU_ACHIEVEMENTS", "buttons/button_achievements", AchievementManager.AchievementScreenCallback, logged);
+		AddButton(3, BaseMenu.BaseButton.ButtonMode.SmallButtonLeft, "TXT_MENU_SCORES", "buttons/button_score", UserManager.LeaderboardScreenCallback, loggedOut);
+		AddButton(3, BaseMenu.BaseButton.ButtonMode.SmallButtonRight, "TXT_MENU_ACHIEVEMENTS", "buttons/button_achievements", AchievementManager.AchievementScreenCallback, loggedOut);
 
 		SetBackName( "QuitScreen");
 
@@ -45,7 +45,7 @@ public class MainScreen : BaseMenu {
 	private void Challenge(){
 		// Only the first challenge is checked; if it is missing or already completed, the carousel
 		// opens instead of playing it.
-		Challenge challenge = ChallengeManager.GetInstance().GetChallenges()[0] as Challenge;
+		Challenge challenge = ChallengeManager.GetInstance().GetChallenges()[0];
 
 		if(challenge == null || challenge.Completed){
 			ScreenManager.GetInstance().Go("ChallengeCarousel");

@@ -72,19 +72,19 @@ public class NameChangeScript : BaseMenu {
 
 		m_color = ConstantManager.COLORS[0];
 
-		GUISkin _mySkin = ScreenManager.GetInstance().GetDefaultSkin();
+		GUISkin skin = ScreenManager.GetInstance().GetDefaultSkin();
 
-		_mySkin.textField.fontSize = (int)(((float)Screen.height / 800f) * 40f);
-		_mySkin.textField.normal.textColor =
-		_mySkin.textField.active.textColor =
-        _mySkin.textField.hover.textColor =
+		skin.textField.fontSize = (int)((Screen.height / 800f) * 40f);
+		skin.textField.normal.textColor =
+		skin.textField.active.textColor =
+        skin.textField.hover.textColor =
 		m_color;
 
-		_mySkin.textField.focused.textColor = new Color(m_color.r + 0.2f, m_color.g + 0.2f, m_color.b + 0.2f);
-		_mySkin.textField.alignment = TextAnchor.MiddleCenter;
+		skin.textField.focused.textColor = new Color(m_color.r + 0.2f, m_color.g + 0.2f, m_color.b + 0.2f);
+		skin.textField.alignment = TextAnchor.MiddleCenter;
 
-		_mySkin.settings.cursorColor = Color.black;
-		_mySkin.settings.selectionColor = ConstantManager.COLORS[2];
+		skin.settings.cursorColor = Color.black;
+		skin.settings.selectionColor = ConstantManager.COLORS[2];
     }
 
 	private void SaveName() {

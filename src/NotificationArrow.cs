@@ -12,7 +12,7 @@ public class NotificationArrow : MonoBehaviour
 	private float m_fUpDown = 0.03f;
 	private float m_fGrow;
 	
-	private float m_nOffset;
+	private float m_fOffset;
 	
 	private Vector2 m_vecInitialPosition;
 	private Rect m_rect;
@@ -38,7 +38,7 @@ public class NotificationArrow : MonoBehaviour
 		
 		m_rippleRect = new Rect(m_vecInitialPosition.x + Screen.width * 0.06f, m_vecInitialPosition.y + (reverse ? 0.0f : 0.0f) * Screen.width * 0.1f * backgroundRatio, 1.0f, 1.0f);
 		
-		m_nOffset = (int)(Screen.width * 0.014f);
+		m_fOffset = (int)(Screen.width * 0.014f);
 		
 		m_horizontalStyle = ScreenManager.GetInstance().GetDefaultSkin().FindStyle("HorizontalSmall");
 		m_tapHereStyle = ScreenManager.GetInstance().GetDefaultSkin().FindStyle("TapHere");
@@ -66,7 +66,7 @@ public class NotificationArrow : MonoBehaviour
 		
 		Rect rect = new Rect(m_rect.xMin, m_rect.yMin + m_fUpDown, m_rect.width, m_rect.height);
 		Rect textRect = new Rect(m_textRect.xMin, m_textRect.yMin + m_fUpDown, m_textRect.width, m_textRect.height);
-		Rect speechBubbleRect = new Rect(textRect.xMin - m_nOffset, textRect.yMin - m_nOffset, textRect.width + m_nOffset * 2f, textRect.height + m_nOffset * 2f);
+		Rect speechBubbleRect = new Rect(textRect.xMin - m_fOffset, textRect.yMin - m_fOffset, textRect.width + m_fOffset * 2f, textRect.height + m_fOffset * 2f);
 		Rect rippleRect = new Rect(m_rippleRect.xMin - m_fGrow, m_rippleRect.yMin - m_fGrow, m_rippleRect.width + m_fGrow * 2.0f, m_rippleRect.height + m_fGrow * 2.0f);
 
 		Rect mainTextRect = new Rect(textRect.xMin, textRect.yMin, textRect.width, textRect.height / 2.0f);

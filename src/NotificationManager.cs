@@ -46,8 +46,7 @@ public class NotificationManager : MonoBehaviour {
 					string strValue = ( string ) additionalData["value"];
 					// int.Parse throws on non-numeric text. When "value" is absent, the reward
 					// keeps whatever it held before.
-					int nValue = int.Parse( strValue );
-					instance.m_nCoinReward = nValue;
+					instance.m_nCoinReward = int.Parse( strValue );
 				}
 				// Coins falls through to Info, so a coin popup also picks up title, message,
 				// destination and images.

@@ -6,9 +6,9 @@ public class PlayAdController : MonoBehaviour {
 	[NonSerialized]
 	static PlayAdController s_Controller;
 	[NonSerialized]
-	static AndroidJavaObject jo;
+	static AndroidJavaObject s_plugin;
 	[NonSerialized]
-	static int iTime;
+	static int s_nTime;
 
 	/// <summary>
 	/// Returns null until the first Awake has run.
@@ -24,7 +24,7 @@ public class PlayAdController : MonoBehaviour {
 		
 		//First time controller launched remember it.
         s_Controller = this;
-        jo = new AndroidJavaObject("com.example.googleplayplugin.playads");
+        s_plugin = new AndroidJavaObject("com.example.googleplayplugin.playads");
 		// Keeps this object alive across scene loads so the shared instance and its Java bridge
 		// stay valid.
 		DontDestroyOnLoad(transform.gameObject);
@@ -34,8 +34,8 @@ public class PlayAdController : MonoBehaviour {
         print("ShowInterstitial in js");
         // Skips the call while the interstitial is still loading, so a request made too early
         // shows nothing and is not retried.
-        if (jo.Call<System.Boolean>("isInterstitialLoaded")) {
-            jo.Call("displayInterstitial");
+        if (s_plugin.Call<System.Boolean>("isInterstitialLoaded")) {
+            s_plugin.Call("displayInterstitial");
 		}
     }
 }

@@ -66,9 +66,9 @@ public class SoundManager : MonoBehaviour
 		return m_bMuted;
 	}
 	
-	public void SetMute( bool _muted )
+	public void SetMute( bool muted )
 	{
-		m_bMuted = _muted;
+		m_bMuted = muted;
 		PlayerPrefs.SetInt( "MUTED", m_bMuted ? 1 : 0 );
 	}
 	

@@ -53,7 +53,7 @@ public class TauntManager : MonoBehaviour
 		{
 			// The saved position is used when present; otherwise each type starts at a random
 			// entry.
-			m_arrIndices [key] = PlayerPrefs.GetInt("TAUNT" + key, (int)UnityEngine.Random.Range (0, m_arrTaunts [key].Count));
+			m_arrIndices [key] = PlayerPrefs.GetInt("TAUNT" + key, UnityEngine.Random.Range (0, m_arrTaunts [key].Count));
 		}
 
 		DontDestroyOnLoad(this);		//Used to store the taunt counter indices 
